@@ -1,0 +1,62 @@
+using SoltaRel.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+using SoltaRel.Extensions.Models;
+
+namespace SoltaRel.Pages
+{
+    /// <summary>
+    /// StartPage.xaml 的交互逻辑
+    /// </summary>
+    public partial class StartPage : Page
+    {
+
+        #region --- Constructor ---
+
+        public StartPage()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+        #region --- Public Properties ---
+
+        /// <summary>
+        /// Null until a StartPageVm is assigned as DataContext; callers must handle a missing view
+        /// model.
+        /// </summary>
+        public StartPageVm Vm { get => DataContext as StartPageVm; }
+
+        #endregion
+
+        #region --- Event Methods ---
+
+        /// <summary>
+        /// Load runs on every Loaded event, so it can run again each time the page is navigated
+        /// back to.
+        /// </summary>
+        private void Page_Loaded(object sender, RoutedEventArgs e)
+        {
+            (DataContext as StartPageVm)?.Load();
+        }
+
+
+        #endregion
+    }
+
+    public class FileTemplateSelector : DataTemplateSelector
+    {
+        public DataTemplate FileBtnTemplate { get; set; }
+
+        public DataTemplate OpenBtnTemplate { get; set; }
+
+        /// <summary>
+        /// Anything that is not a FilePreviewItem, including null, gets the open button template.
+        /// </summary>
+        public override DataTemplate SelectTemplate(object item, DependencyObject container)
+        {
+            return item is FilePreviewItem ? FileBtnTemplate : OpenBtnTemplate;
+        }
+    }
+}

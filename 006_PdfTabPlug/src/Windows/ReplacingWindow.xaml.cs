@@ -1,0 +1,24 @@
+using HandyControl.Properties.Langs;
+using NetPower.Config.ConfigRelated;
+using NetPower.Config.Interface;
+using PelroDor.Pdf.Wpf.Controls;
+using PelroDor.Pdf.Wpf.ExtensionMethods;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PdfTabPlug.Windows
+{
+    /// <summary>
+    /// Interaction logic for ReplacingWindow.xaml
+    /// </summary>
+    public partial class ReplacingWindow : Window
+    {
+        /// <summary>
+        /// Builds the window from its XAML; there is no behaviour beyond layout.
+        /// </summary>
+        public ReplacingWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

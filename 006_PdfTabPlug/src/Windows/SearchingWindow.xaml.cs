@@ -1,0 +1,24 @@
+using HandyControl.Properties.Langs;
+using NetPower.Config.ConfigRelated;
+using NetPower.Config.Interface;
+using PelroDor.Pdf.Wpf.Controls;
+using PelroDor.Pdf.Wpf.ExtensionMethods;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace PdfTabPlug.Windows
+{
+    /// <summary>
+    /// Interaction logic for SearchingWindow.xaml
+    /// </summary>
+    public partial class SearchingWindow : Window
+    {
+        /// <summary>
+        /// Builds the window from its XAML; there is no behaviour beyond layout.
+        /// </summary>
+        public SearchingWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
