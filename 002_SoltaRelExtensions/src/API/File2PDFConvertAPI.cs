@@ -169,7 +169,7 @@ namespace SoltaRel.Extensions.API
         /// <returns></returns>
         private static Task<bool> DownLoadFiles(string Url, FileConvertTaskModel taskModel)
         {
-            return FileDownloadHelper.DownloadFileAsync(Url, taskModel.SaveFilePath);
+            return Helpers.FileDownloadHelper.DownloadFileAsync(Url, taskModel.SaveFilePath);
         }
         /// <summary>
         /// 获取HTTP响应

@@ -1,6 +1,6 @@
 using SoltaRel.Extensions.Helpers;
 using SoltaRel.Extensions.Models;
-using SoltaRel.Extensions.Qiniu.BaiduAPIHelepr;
+using static SoltaRel.Extensions.Qiniu.BaiduAPIHelepr;
 using Newtonsoft.Json;
 using NetPower.Tool.Utils;
 using System;

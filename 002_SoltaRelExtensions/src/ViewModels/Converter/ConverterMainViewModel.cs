@@ -1,7 +1,4 @@
-using SoltaRel.Extensions.Config;
 using SoltaRel.Extensions.Enums;
-using SoltaRel.Extensions.Helper;
-using SoltaRel.Extensions.ImgHandle;
 using SoltaRel.Extensions.Models;
 using SoltaRel.ViewModels;
 using LantanexUI;

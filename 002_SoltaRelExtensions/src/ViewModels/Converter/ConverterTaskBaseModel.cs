@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using SoltaRel.Extensions.API;
 using SoltaRel.Extensions.Enums;
+using PublishPlatform = TorlaVex.Models.App.PublishPlatform;
 using SoltaRel.Extensions.Models;
 using LantanexUI;
 using TorlaVex.AccountPay;
