@@ -7,7 +7,7 @@ using System.ComponentModel;
 
 using System.IO;
 
-using CamoryUI;
+using LantanexUI;
 using NetPower.Config;
 
 namespace SoltaRel.Extensions.Models

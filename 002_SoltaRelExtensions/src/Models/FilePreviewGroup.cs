@@ -1,5 +1,5 @@
 using SoltaRel.Extensions.Enums;
-using CamoryUI;
+using LantanexUI;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 

@@ -1,4 +1,4 @@
-using CamoryUI;
+using LantanexUI;
 using NetPower.Tool.Utils;
 using System.Windows.Media;
 

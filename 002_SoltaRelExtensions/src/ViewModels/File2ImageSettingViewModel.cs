@@ -1,5 +1,5 @@
 using SoltaRel.Extensions.Enums;
-using CamoryUI;
+using LantanexUI;
 using System.Collections.Generic;
 using System.Windows;
 

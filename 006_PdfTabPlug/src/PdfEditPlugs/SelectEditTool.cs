@@ -1,4 +1,4 @@
-using CamoryUI.HandyControlEx.Common.Helper.ExtensionEx;
+using LantanexUI.HandyControlEx.Common.Helper.ExtensionEx;
 using NetPower.AccountPay;
 using NetPower.Tool.Enums;
 using PelroDor.Pdf;

@@ -1,4 +1,4 @@
-using CamoryUI;
+using LantanexUI;
 using PdfTabPlug.Model;
 using System.Windows;
 using System.Windows.Controls;
