@@ -41,6 +41,17 @@ namespace SoltaRel.Pages
             (DataContext as StartPageVm)?.Load();
         }
 
+        /// <summary>
+        /// A conversion entry was chosen: it becomes the view model's SelectedMenuItem.
+        /// </summary>
+        private void MenuItemButton_Click(object sender, RoutedEventArgs e)
+        {
+            if (Vm != null && (sender as FrameworkElement)?.DataContext is ConvertMenuItemModel item)
+            {
+                Vm.SelectedMenuItem = item;
+            }
+        }
+
 
         #endregion
     }
