@@ -1,7 +1,7 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using Microsoft.Win32;
-using NetPower.AnalysisReport;
+using TorlaVex.AnalysisReport;
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
@@ -1070,7 +1070,7 @@ public class XBulkPrintWindowVm : ViewModelBase
     private XBulkPrintListItem _currentPrintItem;
     private int _currentPageNo;
     private string _selectedPrinter;
-    private short _copies;
+    private short _copies = 1;
     private int _minimumPage;
     private int _maximumPage;
     private XPrintPaperOrientation _printPaperOrientation;
