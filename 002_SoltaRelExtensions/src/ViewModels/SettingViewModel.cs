@@ -8,7 +8,7 @@ namespace SoltaRel.Extensions.ViewModels
     /// File-association switches. Every setter writes straight through to SettingConfig, so
     /// toggling in the view persists right away.
     /// </summary>
-    class SettingViewModel : ViewModelBase
+    public class SettingViewModel : ViewModelBase
     {
         /// <summary>
         /// Field initializers read the stored config once, when the view model is built. Later

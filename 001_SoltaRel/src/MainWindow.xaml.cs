@@ -1,0 +1,46 @@
+using System.Windows;
+using System.Windows.Navigation;
+using SoltaRel.Extensions.ViewModels.Converter;
+using SoltaRel.Pages;
+using SoltaRel.ViewModels;
+using SoltaRel.Windows;
+
+namespace SoltaRel
+{
+    /// <summary>
+    /// MainWindow.xaml 的交互逻辑
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public MainWindow()
+        {
+            InitializeComponent();
+            DataContext = GlobalVm.Default;
+
+            homeFrame.Content = new StartPage { DataContext = new StartPageVm() };
+            converterView.DataContext = new ConverterMainViewModel();
+        }
+
+        /// <summary>
+        /// The tab pages are kept by the tab bar, not by the frame's journal, so closed tabs are
+        /// not held here.
+        /// </summary>
+        private void PageFrame_Navigated(object sender, NavigationEventArgs e)
+        {
+            while (pageFrame.CanGoBack)
+            {
+                pageFrame.RemoveBackEntry();
+            }
+        }
+
+        private void Window_Drop(object sender, DragEventArgs e)
+        {
+            GlobalVm.Default.DragCommand.Execute(e);
+        }
+
+        private void AboutButton_Click(object sender, RoutedEventArgs e)
+        {
+            new AboutUsWindows { Owner = this }.ShowDialog();
+        }
+    }
+}
