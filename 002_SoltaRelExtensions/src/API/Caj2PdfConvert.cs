@@ -23,9 +23,9 @@ namespace SoltaRel.Extensions.API
                 ProcessStartInfo startInfo = new ProcessStartInfo(AppDomain.CurrentDomain.BaseDirectory + @"CajConverter.exe");
 
                 string strCajConfig = string.Empty;
-                // PreviewServer output goes to SaveFilePath; every other type writes to
-                // Caj2PdfPath.
-                if (model.ConvertType == ConvertType.PreviewServer)
+                // PreviewServer and CAJ to PDF output goes to SaveFilePath; every other type
+                // writes to Caj2PdfPath, the PDF its second stage reads.
+                if (model.ConvertType == ConvertType.PreviewServer || model.ConvertType == ConvertType.CAJtoPDF)
                 {
                     strCajConfig = @"<CajConverterModule><SavePath>" + model.SaveFilePath + @"</SavePath><FileFullPath>" + model.SourceFilePath + @"</FileFullPath><OutPutExtension>pdf</OutPutExtension><PelroDorPath>" + AppDomain.CurrentDomain.BaseDirectory + @"</PelroDorPath><AppDataPath>" + Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"</AppDataPath></CajConverterModule>";
                 }

@@ -82,7 +82,9 @@ namespace SoltaRel.Extensions.API
 
             NameValueCollection dic = new NameValueCollection
             {
-                { "url", url },
+                // APIHelp hands the URL over escaped and GetHttpResponse escapes every value, so
+                // it is unescaped here to reach the service escaped once.
+                { "url", Uri.UnescapeDataString(url) },
                 { "type",taskModel.SaveFileExtension}
             };
 

@@ -57,7 +57,9 @@ namespace SoltaRel.Extensions.API
                             break;
                     }
 
-                    outputFiles = await GeneratePictures(model.SourceFilePath, savePath, outputExtension, zoom);
+                    // A CAJ task renders the PDF its first stage made, not the .caj itself.
+                    string pdfFilePath = model.ConverterFileType == ConverterFileType.CajConverter ? model.Caj2PdfPath : model.SourceFilePath;
+                    outputFiles = await GeneratePictures(pdfFilePath, savePath, outputExtension, zoom);
 
                     if (outputFiles.Count > 0)
                     {
