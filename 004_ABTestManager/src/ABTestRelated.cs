@@ -1,3 +1,4 @@
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NetPower.Common.Enums;
@@ -14,7 +15,12 @@ namespace ABTestManager
 {
     public class ABTestRelated
     {
-        public static string Url { get { return @"https://config.example/pc-config/CAJReader/CAJReader_ABTest.json"; } }
+        /// <summary>
+        /// appsettings.json beside the program, then appsettings.{APP_ENVIRONMENT}.json, as the program's host reads them.
+        /// </summary>
+        public static IConfigurationRoot Settings { get; } = new ConfigurationBuilder().SetBasePath(AppDomain.CurrentDomain.BaseDirectory).AddJsonFile("appsettings.json", true)
+            .AddJsonFile($"appsettings.{Environment.GetEnvironmentVariable("APP_ENVIRONMENT") ?? "Production"}.json", true).Build();
+        public static string Url { get { return Settings["RemoteServices:ABTestConfigUrl"]; } }
         public static string locationPath = "";
 
         public static string userRoleFileName = "ABTestUserRole.txt";

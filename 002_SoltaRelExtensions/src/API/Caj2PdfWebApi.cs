@@ -1,3 +1,4 @@
+using SoltaRel.Extensions.Core;
 using SoltaRel.Extensions.Helpers;
 using SoltaRel.Extensions.Models;
 using TorlaVex.Config;
@@ -22,11 +23,11 @@ namespace SoltaRel.Extensions.API
         /// Every endpoint is reached through the shared restClient below. TaskstatusUrl and
         /// filedetailUrl end in a slash because the task key is appended directly to them.
         /// </summary>
-        private static readonly string LoginUrl = "https://q.caj-convert.example/api/login";
-        private static readonly string GetAuthUrl = "https://q.caj-convert.example/api/auth";
-        private static readonly string CreatetaskUrl = "https://q.caj-convert.example/api/createtask";
-        private static readonly string TaskstatusUrl = "https://q.caj-convert.example/api/taskstatus/";
-        private static readonly string filedetailUrl = "https://q.caj-convert.example/api/filedetail/";
+        private static string LoginUrl => AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] + "login";
+        private static string GetAuthUrl => AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] + "auth";
+        private static string CreatetaskUrl => AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] + "createtask";
+        private static string TaskstatusUrl => AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] + "taskstatus/";
+        private static string filedetailUrl => AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] + "filedetail/";
         /// <summary>
         /// One shared client with a 30000 ms (30 s) timeout applies to every request in this class,
         /// including the per-second status polls.
@@ -227,9 +228,10 @@ namespace SoltaRel.Extensions.API
                         case 200:
                             {
                                 ErrorInfo = "";
-                                // Only the token is stored here. CheckTokenInvalid reads
-                                // SettingConfig.CajTokenCreatTime, which this method does not set.
+                                // The creation time is stored with the token; CheckTokenInvalid
+                                // reads it.
                                 SettingConfig.CajToken = cajResponseModel.token;
+                                SettingConfig.CajTokenCreatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                                 return true;
                             }
                         case 400:

@@ -1,3 +1,4 @@
+using SoltaRel.Extensions.Core;
 using SoltaRel.Extensions.Enums;
 using SoltaRel.Extensions.Helpers;
 using SoltaRel.Extensions.Models;
@@ -92,7 +93,7 @@ namespace SoltaRel.Extensions.API
                 dic.Add("imagepdf", "1");
             }
             //调用API
-            string response = AliGetHttpResponse("https://doc2pdf.market.alicloudapi.com/v1/convert", dic, 180000);
+            string response = AliGetHttpResponse(AppRuntime.Default.Host.Config["RemoteServices:DocConvertApi"], dic, 180000);
             if (string.IsNullOrEmpty(response))
             {
                 if (!NetWorkHelp.IsConnectInternet()) { ErrorInfo = "网络异常"; } else { ErrorInfo = "接口参数错误"; }
@@ -119,7 +120,7 @@ namespace SoltaRel.Extensions.API
                     {"token",token},
                 };
                 //获取文档转换结果
-                string resultData = AliGetHttpResponse("https://api.duhuitech.com/q", dic2, 30000);
+                string resultData = AliGetHttpResponse(AppRuntime.Default.Host.Config["RemoteServices:ConvertProgressQuery"], dic2, 30000);
                 //连续十次为空值为异常
                 if (string.IsNullOrEmpty(resultData))
                 {

@@ -21,9 +21,9 @@ namespace SoltaRel.Extensions.API
         /// </summary>
         public const string ConvertToPDFAPIURL = @"http://doc2pdf.market.alicloudapi.com/v1/convert";
 
-        public const string PDFConvertAPIURL = @"http://pdf2doc.market.alicloudapi.com/v1/convert";
+        public static string PDFConvertAPIURL => SoltaRel.Extensions.Core.AppRuntime.Default.Host.Config["RemoteServices:PdfConvertApi"];
 
-        public const string ConvertProgressQuery = @"https://api.duhuitech.com/q";
+        public static string ConvertProgressQuery => SoltaRel.Extensions.Core.AppRuntime.Default.Host.Config["RemoteServices:ConvertProgressQuery"];
 
         /// <summary>
         /// 任务标识的自增索引

@@ -2,6 +2,7 @@ using BaiduBce;
 using BaiduBce.Auth;
 using BaiduBce.Services.Bos;
 using BaiduBce.Services.Bos.Model;
+using SoltaRel.Extensions.Core;
 
 
 using System.IO;
@@ -21,7 +22,7 @@ namespace SoltaRel.Extensions.Helpers
             FileInfo file = new FileInfo(filePath);
             BceClientConfiguration config = new BceClientConfiguration();
             config.Credentials = new DefaultBceSessionCredentials(AccessKeyId, SecretAccessKey, SecurityToken);
-            config.Endpoint = "https://gz.bcebos.com";
+            config.Endpoint = AppRuntime.Default.Host.Config["RemoteServices:BaiduBosEndpoint"];
 
             BosClient client = new BosClient(config);
             PutObjectResponse putObjectFromFileResponse = client.PutObject("caj2pdf-api", cajToken, file);

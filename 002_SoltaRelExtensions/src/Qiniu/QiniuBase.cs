@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using Qiniu.Http;
 using Qiniu.Storage;
 using Qiniu.Util;
+using SoltaRel.Extensions.Core;
 using System;
 using System.Threading.Tasks;
 using System.Linq;
@@ -23,7 +24,7 @@ namespace SoltaRel.Extensions.Qiniu
         //创建Bucket
         public string _Bucket => "pdfconver";
 
-        private string _cdnurl = @"http://cdn.example/";
+        private string _cdnurl = AppRuntime.Default.Host.Config["RemoteServices:QiniuCdnUrl"];
 
         /// <summary>
         /// Days an uploaded object lives before storage deletes it. It is written into every token
@@ -116,6 +117,12 @@ namespace SoltaRel.Extensions.Qiniu
         #endregion 公有属性
 
         #region 构造函数
+        static QiniuBase()
+        {
+            Zone.ZONE_CN_East.UpHost = AppRuntime.Default.Host.Config["RemoteServices:QiniuUploadHost"];
+            Zone.ZONE_AS_Singapore.UpHost = AppRuntime.Default.Host.Config["RemoteServices:QiniuUploadHostAs0"];
+        }
+
         /// <summary>
         /// expire is in seconds, so each upload token is valid for one hour after it is built.
         /// </summary>
@@ -528,7 +535,7 @@ namespace SoltaRel.Extensions.Qiniu
         {
             // A public-bucket link carries no signature, so anyone with the key can fetch the
             // file.
-            string domainOfBucket = "http://if-pbl.qiniudn.com";//生成下载的域名，通过七牛绑定生成
+            string domainOfBucket = AppRuntime.Default.Host.Config["RemoteServices:QiniuPublicDomain"];//生成下载的域名，通过七牛绑定生成
             string downpath = DownloadManager.CreatePublishUrl(domainOfBucket, key);
             return downpath;
         }
@@ -536,7 +543,7 @@ namespace SoltaRel.Extensions.Qiniu
         {
             Mac mac = new Mac(this.AccessKey, this.SecretKey);
             //绑定域名
-            string domainOfBucket = "http://if-pri.qiniudn.com";//生成下载的域名，通过七牛绑定生成，需要与发布时传入的key一致
+            string domainOfBucket = AppRuntime.Default.Host.Config["RemoteServices:QiniuPrivateDomain"];//生成下载的域名，通过七牛绑定生成，需要与发布时传入的key一致
             // 3600 is seconds, so the signed link stops working one hour after it is built.
             string downloadUrl = DownloadManager.CreatePrivateUrl(mac, domainOfBucket, key, 3600);
 
