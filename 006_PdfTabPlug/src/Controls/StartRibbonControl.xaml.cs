@@ -1,7 +1,6 @@
 using PelroDor.Pdf.Wpf;
 using PdfTabPlug.Enums;
 using LantanexUI;
-using LantanexUI.Win;
 using HandyControl.Data;
 using HandyControl.Tools.Extension;
 using TorlaVex;

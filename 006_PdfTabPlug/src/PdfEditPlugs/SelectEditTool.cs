@@ -1,4 +1,3 @@
-using LantanexUI.HandyControlEx.Common.Helper.ExtensionEx;
 using NetPower.AccountPay;
 using NetPower.Tool.Enums;
 using PelroDor.Pdf;

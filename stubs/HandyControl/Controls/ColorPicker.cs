@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using HandyControl.Data;
+using HandyControl.Tools.Extension;
 
 namespace HandyControl.Controls
 {
@@ -127,18 +128,14 @@ namespace HandyControl.Controls
         {
             if (_textBox == null)
                 return true;
-            try
-            {
-                var color = (Color)ColorConverter.ConvertFromString(_textBox.Text.Trim());
-                if (SelectedBrush == null || SelectedBrush.Color != color)
-                    SelectedBrush = new SolidColorBrush(color);
-                return true;
-            }
-            catch (FormatException)
+            if (!_textBox.Text.TryParseColor(out var color))
             {
                 UpdateText();
                 return false;
             }
+            if (SelectedBrush == null || SelectedBrush.Color != color)
+                SelectedBrush = new SolidColorBrush(color);
+            return true;
         }
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)

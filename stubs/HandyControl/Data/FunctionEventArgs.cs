@@ -5,11 +5,6 @@ namespace HandyControl.Data
 {
     public class FunctionEventArgs<T> : RoutedEventArgs
     {
-        public FunctionEventArgs(T info)
-        {
-            Info = info;
-        }
-
         public FunctionEventArgs(RoutedEvent routedEvent, object source) : base(routedEvent, source)
         {
         }
