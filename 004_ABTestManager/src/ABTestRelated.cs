@@ -1,9 +1,8 @@
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NetPower.Common.Enums;
-using NetPower.Config;
-using NetPower.Tool.Utils;
+using TorlaVex.Config;
+using TorlaVex.Tool.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

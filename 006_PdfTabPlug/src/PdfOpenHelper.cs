@@ -1,4 +1,4 @@
-using NetPower.Tool.SoltaRelHelper;
+using TorlaVex.Tool.SoltaRelHelper;
 using PelroDor.Pdf;
 using PelroDor.Pdf.Net;
 using PelroDor.Pdf.Net.Exceptions;

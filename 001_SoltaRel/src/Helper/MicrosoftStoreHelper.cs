@@ -1,8 +1,8 @@
 using System;
 using System.Windows;
 using SoltaRel.Properties;
-using Torlavex.AppBase;
-using Torlavex.Models.App;
+using TorlaVex.AppBase;
+using TorlaVex.Models.App;
 
 namespace SoltaRel.Helper
 {

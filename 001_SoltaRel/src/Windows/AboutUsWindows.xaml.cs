@@ -17,14 +17,14 @@ namespace SoltaRel.Windows
             AppNameTxt.Text = AccountConfig.AppName;
             // Shows the entry assembly's version, so it reflects the launched executable.
             VersionTxt.Text = Assembly.GetEntryAssembly().GetName().Version.ToString();
-            PackageChannelTxt.Text = Torlavex.Models.App.PublishPlatformEx.GetPaymentSuffix(TorlaVex.Config.AccountConfig.PackageChannel);
+            PackageChannelTxt.Text = TorlaVex.Models.App.PublishPlatformEx.GetPaymentSuffix(TorlaVex.Config.AccountConfig.PackageChannel);
             // The logo swap waits for Loaded.
             Loaded += AboutUsWindows_Loaded;
         }
 
         private void AboutUsWindows_Loaded(object sender, RoutedEventArgs e)
         {
-            if (TorlaVex.Config.AccountConfig.PackageChannel == Torlavex.Models.App.PublishPlatform.PMall)
+            if (TorlaVex.Config.AccountConfig.PackageChannel == TorlaVex.Models.App.PublishPlatform.PMall)
             {
                 // Only the PMall channel replaces the logo, so other channels keep the image set
                 // in the XAML. The pack URI points into the SoltaRel assembly's Resources, so the

@@ -1,6 +1,6 @@
 using SoltaRel.Extensions.Helpers;
 using SoltaRel.Extensions.Models;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool.Utils;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -2,7 +2,7 @@ using SoltaRel.Extensions.Helpers;
 using SoltaRel.Extensions.Models;
 using static SoltaRel.Extensions.Qiniu.BaiduAPIHelepr;
 using Newtonsoft.Json;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool.Utils;
 using System;
 using System.Collections.Specialized;
 using System.IO;

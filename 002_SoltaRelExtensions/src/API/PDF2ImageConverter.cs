@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 using PelroDor.Pdf.Net;
 using PelroDor.Pdf.Wpf.Extensions;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool.Utils;
 using System.IO;
 using SoltaRel.Extensions.Models;
 using SoltaRel.Extensions.Enums;

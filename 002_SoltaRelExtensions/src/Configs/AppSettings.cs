@@ -1,6 +1,6 @@
 using SoltaRel.Extensions.Core;
 using Microsoft.Extensions.Configuration.Json;
-using Torlavex.Models.App;
+using TorlaVex.Models.App;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.IO;

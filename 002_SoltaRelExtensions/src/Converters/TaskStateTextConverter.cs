@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Data;
-using TorlaVex.Tool.Models;
 using TorlaVex.Tool.Utils;
 using SoltaRel.Extensions.Enums;
 using LantanexUI;

@@ -1,14 +1,14 @@
 using SoltaRel.Extensions.Enums;
-using NetPower.Tool;
-using NetPower.Tool.Enums;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool;
+using TorlaVex.Tool.Enums;
+using TorlaVex.Tool.Utils;
 using System;
 using System.ComponentModel;
 
 using System.IO;
 
 using LantanexUI;
-using NetPower.Config;
+using TorlaVex.Config;
 
 namespace SoltaRel.Extensions.Models
 {
@@ -210,32 +210,32 @@ namespace SoltaRel.Extensions.Models
             // format conversions fall to default and yield an empty string.
             switch (ConvertType)
             {
-                case NetPower.Tool.Enums.ConvertType.Caj2Pdf:
+                case TorlaVex.Tool.Enums.ConvertType.Caj2Pdf:
                     result = "pdf";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Caj2Ppt:
+                case TorlaVex.Tool.Enums.ConvertType.Caj2Ppt:
                     result = "ppt";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Caj2Word:
+                case TorlaVex.Tool.Enums.ConvertType.Caj2Word:
                     result = "doc";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Caj2Excel:
+                case TorlaVex.Tool.Enums.ConvertType.Caj2Excel:
                     result = "xls";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Caj2Img:
+                case TorlaVex.Tool.Enums.ConvertType.Caj2Img:
                     result = "png";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Pdf2Ppt:
+                case TorlaVex.Tool.Enums.ConvertType.Pdf2Ppt:
                     result = "ppt";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Pdf2Excel:
+                case TorlaVex.Tool.Enums.ConvertType.Pdf2Excel:
                     result = "xls";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Pdf2Img:
+                case TorlaVex.Tool.Enums.ConvertType.Pdf2Img:
 
                     result = "png";
                     break;
-                case NetPower.Tool.Enums.ConvertType.Pdf2Word:
+                case TorlaVex.Tool.Enums.ConvertType.Pdf2Word:
 
                     result = "doc";
                     break;

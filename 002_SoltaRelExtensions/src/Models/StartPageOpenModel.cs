@@ -1,5 +1,5 @@
 using LantanexUI;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool.Utils;
 using System.Windows.Media;
 
 namespace SoltaRel.Extensions.Models

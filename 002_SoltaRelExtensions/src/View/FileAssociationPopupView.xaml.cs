@@ -37,10 +37,10 @@ namespace SoltaRel.Extensions.View
             //如果计时时间等于10秒，设置文件关联并关闭视图
             if (this.Second == 10)
             {
-                NetPower.Config.SettingConfig.SetCajReaderAsDefault = true;
-                NetPower.Config.SettingConfig.SetCajAssociation = true;
-                NetPower.Config.SettingConfig.SetPdfAssociation = true;
-                NetPower.Config.SettingConfig.SetOfdAssociation = true;
+                TorlaVex.Config.SettingConfig.SetCajReaderAsDefault = true;
+                TorlaVex.Config.SettingConfig.SetCajAssociation = true;
+                TorlaVex.Config.SettingConfig.SetPdfAssociation = true;
+                TorlaVex.Config.SettingConfig.SetOfdAssociation = true;
                 // 倒计时结束后关闭视图
                 this.Close();
             }
@@ -64,7 +64,7 @@ namespace SoltaRel.Extensions.View
         {
             // In the 市场渠道专业版 channel the timer never starts, so nothing is applied unless the user
             // clicks.
-            if (NetPower.Config.AccountConfig.PackageChannel != Netpower.Models.App.PublishPlatform.市场渠道专业版)
+            if (TorlaVex.Config.AccountConfig.PackageChannel != TorlaVex.Models.App.PublishPlatform.市场渠道专业版)
             {
                 //设置倒计时为10
                 Countdown.Tag = 10;
@@ -88,10 +88,10 @@ namespace SoltaRel.Extensions.View
         /// </summary>
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
-            NetPower.Config.SettingConfig.SetCajReaderAsDefault = true;
-            NetPower.Config.SettingConfig.SetCajAssociation = true;
-            NetPower.Config.SettingConfig.SetPdfAssociation = true;
-            NetPower.Config.SettingConfig.SetOfdAssociation = true;
+            TorlaVex.Config.SettingConfig.SetCajReaderAsDefault = true;
+            TorlaVex.Config.SettingConfig.SetCajAssociation = true;
+            TorlaVex.Config.SettingConfig.SetPdfAssociation = true;
+            TorlaVex.Config.SettingConfig.SetOfdAssociation = true;
 
             Close();
         }
@@ -101,7 +101,7 @@ namespace SoltaRel.Extensions.View
         /// </summary>
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            NetPower.Config.SettingConfig.FileAssociationPopupNoRemind = checkbox.IsChecked.Value;
+            TorlaVex.Config.SettingConfig.FileAssociationPopupNoRemind = checkbox.IsChecked.Value;
         }
 
         /// <summary>

@@ -23,10 +23,10 @@ namespace SoltaRel.Extensions.View
         /// </summary>
         private void OkBtn_Click(object sender, RoutedEventArgs e)
         {
-            NetPower.Config.SettingConfig.SetCajReaderAsDefault = true;
-            NetPower.Config.SettingConfig.SetCajAssociation = true;
-            NetPower.Config.SettingConfig.SetPdfAssociation = true;
-            NetPower.Config.SettingConfig.SetOfdAssociation = true;
+            TorlaVex.Config.SettingConfig.SetCajReaderAsDefault = true;
+            TorlaVex.Config.SettingConfig.SetCajAssociation = true;
+            TorlaVex.Config.SettingConfig.SetPdfAssociation = true;
+            TorlaVex.Config.SettingConfig.SetOfdAssociation = true;
 
             Close();
         }

@@ -21,7 +21,7 @@ namespace SoltaRel.Extensions.View
         /// </summary>
         private void SettingWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            if (NetPower.Config.AccountConfig.PackageChannel == Netpower.Models.App.PublishPlatform.梦幻渠道)
+            if (TorlaVex.Config.AccountConfig.PackageChannel == TorlaVex.Models.App.PublishPlatform.梦幻渠道)
             {
                 // The pack URI needs 64px.png built as a Resource in the SoltaRel assembly, or
                 // loading throws.

@@ -1,6 +1,6 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
-using NetPower.Config;
+using TorlaVex.Config;
 
 namespace SoltaRel.Extensions.ViewModels
 {

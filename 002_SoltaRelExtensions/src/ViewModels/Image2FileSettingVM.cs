@@ -1,12 +1,11 @@
 using SoltaRel.Extensions.Enums;
 using LantanexUI;
 using GalaSoft.MvvmLight;
-using NetPower.AccountPay;
-using NetPower.AnalysisReport;
-using NetPower.Config;
-using NetPower.Tool.Common;
-using NetPower.Tool.Enums;
-using NetPower.Tool.Utils;
+using TorlaVex.AccountPay;
+using TorlaVex.AnalysisReport;
+using TorlaVex.Config;
+using TorlaVex.Tool.Enums;
+using TorlaVex.Tool.Utils;
 using System.Collections.Generic;
 using System.Windows;
 

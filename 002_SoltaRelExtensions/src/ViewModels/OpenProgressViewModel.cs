@@ -1,9 +1,8 @@
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using LantanexUI;
-using NetPower.Tool;
-using NetPower.Tool.Common;
-using NetPower.Tool.Utils;
+using TorlaVex.Tool;
+using TorlaVex.Tool.Utils;
 using System;
 using System.Windows;
 

@@ -1,6 +1,6 @@
 using LantanexUI;
 using GalaSoft.MvvmLight;
-using NetPower.Config;
+using TorlaVex.Config;
 
 namespace SoltaRel.Extensions.ViewModels
 {

@@ -1,6 +1,6 @@
 using SoltaRel.Helper;
-using NetPower.AccountPay;
-using NetPower.Config.ConfigRelated;
+using TorlaVex.AccountPay;
+using TorlaVex.Config.ConfigRelated;
 using System.Windows;
 using System.Windows.Media;
 using static PelroDor.Pdf.Wpf.Controls.PdfAnnotator;

@@ -1,5 +1,5 @@
-using NetPower.AccountPay;
-using NetPower.Tool.Enums;
+using TorlaVex.AccountPay;
+using TorlaVex.Tool.Enums;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,5 +1,5 @@
-using NetPower.AccountPay;
-using NetPower.Tool.Enums;
+using TorlaVex.AccountPay;
+using TorlaVex.Tool.Enums;
 using PelroDor.Pdf;
 using PelroDor.Pdf.Net;
 using PelroDor.Pdf.Net.Annotations;

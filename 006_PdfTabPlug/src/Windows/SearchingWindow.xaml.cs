@@ -1,6 +1,6 @@
 using HandyControl.Properties.Langs;
-using NetPower.Config.ConfigRelated;
-using NetPower.Config.Interface;
+using TorlaVex.Config.ConfigRelated;
+using TorlaVex.Config.Interface;
 using PelroDor.Pdf.Wpf.Controls;
 using PelroDor.Pdf.Wpf.ExtensionMethods;
 using System.Windows;

@@ -25,7 +25,7 @@ using SoltaRel.Extensions.ViewModels;
 using LantanexUI;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
-using Torlavex.AppBase;
+using TorlaVex.AppBase;
 using TorlaVex.AccountPay;
 using TorlaVex.AccountPay.View;
 using GalaSoft.MvvmLight.Command;

@@ -4,11 +4,9 @@ using SoltaRel.ViewModels;
 using LantanexUI;
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using NetPower.AnalysisReport;
-using NetPower.Tool.Enums;
-using NetPower.Tool.OperationResult;
-using NetPower.Tool.Utils;
-using NetPower.Tool.Utils.Helper;
+using TorlaVex.AnalysisReport;
+using TorlaVex.Tool.Enums;
+using TorlaVex.Tool.Utils;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -93,7 +91,7 @@ namespace SoltaRel.Extensions.ViewModels.Converter
 
         private void taskQueue_Monitor(object sender, EventArgs e)
         {
-            NetPower.Tool.Utils.TaskQueue p = sender as NetPower.Tool.Utils.TaskQueue;
+            TorlaVex.Tool.Utils.TaskQueue p = sender as TorlaVex.Tool.Utils.TaskQueue;
 
             // The queue is idle only when nothing is waiting and no thread is running. Menu
             // switching and Start All stay locked while work is in flight, because switching

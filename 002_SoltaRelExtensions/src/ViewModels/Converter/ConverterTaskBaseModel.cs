@@ -14,11 +14,11 @@ using LantanexUI;
 using TorlaVex.AccountPay;
 using TorlaVex.AnalysisReport;
 using TorlaVex.Config;
-using Torlavex.AppBase;
+using TorlaVex.AppBase;
 using TorlaVex.Tool.Enums;
 using TorlaVex.Tool.Utils;
 using System.Runtime.InteropServices;
-using Torlavex.Models.App;
+using TorlaVex.Models.App;
 using Microsoft.Win32;
 
 namespace SoltaRel.Extensions.ViewModels.Converter
