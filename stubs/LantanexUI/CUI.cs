@@ -56,12 +56,7 @@ namespace LantanexUI
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string FindLang(string key)
         {
-            var app = Application.Current;
-            if (app == null)
-                return null;
-            if (app.Dispatcher.CheckAccess())
-                return app.TryFindResource(key) as string;
-            return app.Dispatcher.Invoke(() => app.TryFindResource(key) as string);
+            return Application.Current?.TryFindResource(key) as string;
         }
 
         public static CUIMessageBoxResult ShowConfirmationMessageBox(string message)
