@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using CamoryUI;
+using LantanexUI;
 
 namespace PelroDor.Pdf.Wpf.Controls
 {

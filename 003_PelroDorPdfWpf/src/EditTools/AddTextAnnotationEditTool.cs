@@ -124,8 +124,9 @@ namespace PelroDor.Pdf.Wpf.EditTools
             var pagePoint = this._pdfEditor.ClientToPage(pageClicked.Value, mousePoint);
             var textAnnotColor = this.Color.ConvertToFSCOLOR();
             // The note is appended, so its index equals the current count; for example, a page
-            // with 3 annotations gets the new note at index 3.
-            var textAnnotInsertIdx = pdfPage.Annots.Count;
+            // with 3 annotations gets the new note at index 3; a page without annotations (Annots
+            // still null) gets it at 0.
+            var textAnnotInsertIdx = pdfPage.Annots?.Count ?? 0;
             var tranAddTextAnnot = new AddTextAnnotationTransaction(
                 pageClicked.Value,
                 textAnnotInsertIdx,

@@ -85,7 +85,7 @@ namespace PelroDor.Pdf.Wpf.Plugins
 
                 MenuItem item = new MenuItem() 
                 { 
-                    Header = CamoryUI.CUI.GetLang("L_Label_Delete") ?? "Delete",
+                    Header = LantanexUI.CUI.GetLang("L_Label_Delete") ?? "Delete",
                     Style=null
                 };
                 item.Click += DelMenuItem_Click;

@@ -47,16 +47,16 @@ namespace PelroDor.Pdf.Wpf.Transactions
             {
                 _textPoint = new FS_POINTF(textAnnot.Rectangle.left, textAnnot.Rectangle.top);
                 _textAnnotDic = textAnnot.Dictionary.Clone(false) as PdfTypeDictionary;
-                page.Annots.Remove(textAnnot);
                 PdfPopupAnnotation popupAnnot = textAnnot.Popup;
                 if(popupAnnot != null)
                 {
-                    // The popup index is taken after the note was removed, so it describes the
-                    // list without the note; Undo inserts in the same order to match.
+                    // The popup index is taken while the note is still in the list, so Undo,
+                    // which puts the note back first, returns the popup to its old index.
                     PopupAnnotIndex =  page.Annots.IndexOf(popupAnnot);
                     _popupAnnotDic = popupAnnot.Dictionary.Clone(false) as PdfTypeDictionary;
                     page.Annots.Remove(popupAnnot);
                 }
+                page.Annots.Remove(textAnnot);
             }
             page.ReloadPage();
             var args = new PageContentChangedEventArgs(_pageIndex, PageContentChangeType.Annots);
