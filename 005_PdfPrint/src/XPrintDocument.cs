@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Printing;
-using PelroDor.Pdf;
+using PelroDor.Pdf.Net;
 
 namespace PdfPrint;
 
