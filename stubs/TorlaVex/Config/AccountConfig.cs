@@ -29,29 +29,18 @@ namespace TorlaVex.Config
             Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), PackageName) + Path.DirectorySeparatorChar;
 
         /// <summary>
-        /// Sample document beside the program, which may be previewed without membership. It is not
-        /// shipped here.
+        /// Sample document beside the program, opened when the editor page is first shown; GlobalVm
+        /// leaves this file name out of the open-file reports.
         /// </summary>
-        public static string SampleFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sample.caj");
+        public static string SampleFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "F9E3C522-8B3B-CD4D-4A16-618812E54905.pdf");
 
-        private static PublishPlatform? _packageChannel;
+        private static readonly Lazy<PublishPlatform> _packageChannel = new Lazy<PublishPlatform>(ReadPlatform);
 
         /// <summary>
         /// The channel this build is published on: the "platform" value of appsettings.json beside
-        /// the program (0 when none is given). Only tests set it.
+        /// the program, as the program's own AppSettings reads it (0 when none is given).
         /// </summary>
-        public static PublishPlatform PackageChannel
-        {
-            get
-            {
-                if (_packageChannel == null)
-                {
-                    _packageChannel = ReadPlatform();
-                }
-                return _packageChannel.Value;
-            }
-            set { _packageChannel = value; }
-        }
+        public static PublishPlatform PackageChannel => _packageChannel.Value;
 
         /// <summary>
         /// Sign-in name and password for the CAJ web API. Nothing here signs in, so they stay empty

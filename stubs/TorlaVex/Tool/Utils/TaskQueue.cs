@@ -15,7 +15,7 @@ namespace TorlaVex.Tool.Utils
     public class TaskQueue
     {
         private readonly object _sync = new object();
-        private readonly Queue<KeyValuePair<Action<object>, object>> _tasks = new Queue<KeyValuePair<Action<object>, object>>();
+        private readonly Queue<Action<object>> _tasks = new Queue<Action<object>>();
         private int _threadCount;
         private int _idleCount;
 
@@ -37,14 +37,14 @@ namespace TorlaVex.Tool.Utils
         public event EventHandler Monitor;
 
         /// <summary>
-        /// Queues action; it is called with state on a worker thread.
+        /// Queues action; it is called with the queue on a worker thread.
         /// </summary>
-        public void Add(Action<object> action, object state = null)
+        public void Add(Action<object> action)
         {
             bool startThread = false;
             lock (_sync)
             {
-                _tasks.Enqueue(new KeyValuePair<Action<object>, object>(action, state));
+                _tasks.Enqueue(action);
                 if (_idleCount > 0)
                 {
                     System.Threading.Monitor.Pulse(_sync);
@@ -78,7 +78,7 @@ namespace TorlaVex.Tool.Utils
         {
             while (true)
             {
-                KeyValuePair<Action<object>, object> task;
+                Action<object> task;
                 lock (_sync)
                 {
                     while (_tasks.Count == 0)
@@ -101,7 +101,7 @@ namespace TorlaVex.Tool.Utils
                 OnMonitor();
                 try
                 {
-                    task.Key(task.Value);
+                    task(this);
                 }
                 catch (Exception e)
                 {
