@@ -251,7 +251,14 @@ namespace PdfTabPlug
             new SupportedFileInfo(){ FileExtension=".pdf",Desc="L_PdfTab_Pdf_Desc"}
         };
 
-        public ShortcutsKeyInfo[] ShortcutsKeyInfos { get; }
+        /// <summary>
+        /// The keys PdfEditorPageVm.OnShortcutsKeyDown handles.
+        /// </summary>
+        public ShortcutsKeyInfo[] ShortcutsKeyInfos { get; } = new ShortcutsKeyInfo[] {
+            new ShortcutsKeyInfo(){ Key=Key.S,ModifierKeys=ModifierKeys.Control},
+            new ShortcutsKeyInfo(){ Key=Key.Z,ModifierKeys=ModifierKeys.Control},
+            new ShortcutsKeyInfo(){ Key=Key.Y,ModifierKeys=ModifierKeys.Control},
+        };
 
         public void Init()
         {
@@ -341,6 +348,7 @@ namespace PdfTabPlug
             return new PdfEditorPage()
             {
                 Title = n,
+                DataContext = new PdfEditorPageVm(path, password),
             };
         }
 

@@ -1,4 +1,3 @@
-using TorlaVex.Tool.SoltaRelHelper;
 using PelroDor.Pdf;
 using PelroDor.Pdf.Net;
 using PelroDor.Pdf.Net.Exceptions;
@@ -15,13 +14,13 @@ namespace PdfTabPlug
         /// Copies the whole file into memory so the file handle closes before parsing. The memory
         /// stream stays open because the returned document reads from it.
         /// </summary>
-        public PdfDocument OpenDocument(string filePath)
+        public PdfDocument OpenDocument(string filePath, string password = null)
         {
             using (FileStream fstream = File.OpenRead(filePath))
             {
                 MemoryStream mstream = new MemoryStream();
                 fstream.CopyTo(mstream);
-                return OpenDocumentProcessPassword(mstream);
+                return OpenDocumentProcessPassword(mstream, password);
             }
         }
         /// <summary>
@@ -69,12 +68,12 @@ namespace PdfTabPlug
         /// Returns null when the file is encrypted and the user cancels. Load errors other than
         /// InvalidPasswordException propagate to the caller.
         /// </summary>
-        PdfDocument OpenDocumentProcessPassword(System.IO.Stream stream)
+        PdfDocument OpenDocumentProcessPassword(System.IO.Stream stream, string password)
         {
             PdfDocument doc = null;
             try
             {
-                doc = PdfDocument.Load(stream, new PdfForms(), null, true);
+                doc = PdfDocument.Load(stream, new PdfForms(), password, true);
                 return doc;
             }
             catch (InvalidPasswordException)

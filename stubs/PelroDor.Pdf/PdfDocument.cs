@@ -202,6 +202,15 @@ namespace PelroDor.Pdf.Net
             return page;
         }
 
+        /// <summary>
+        /// Removes the page at index (undo of an inserted page).
+        /// </summary>
+        public void DeleteAt(int index)
+        {
+            _pages.RemoveAt(index);
+            Document.PagesChanged = true;
+        }
+
         public int IndexOf(PdfPage page) => _pages.IndexOf(page);
 
         internal void Add(PdfPage page) => _pages.Add(page);

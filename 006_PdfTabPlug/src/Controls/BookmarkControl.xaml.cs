@@ -17,6 +17,15 @@ namespace PdfTabPlug.Controls
             InitializeComponent();
         }
 
-        
+        /// <summary>
+        /// A TreeView's selection cannot be bound, so the chosen bookmark is handed to the view model here.
+        /// </summary>
+        private void treeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            if (DataContext is BookmarkControlVm vm)
+            {
+                vm.SelectedItem = e.NewValue as BookmarkItem;
+            }
+        }
     }
 }

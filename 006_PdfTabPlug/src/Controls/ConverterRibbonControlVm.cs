@@ -1,4 +1,5 @@
 using SoltaRel.Extensions.View;
+using SoltaRel.Extensions.ViewModels.Converter;
 using LantanexUI;
 using TorlaVex.Tool.Enums;
 using PelroDor.Pdf.Wpf;
@@ -31,7 +32,8 @@ namespace PdfTabPlug.Controls
                 // can be reopened.
                 if(!IsOpen)
                 {
-                    Window window = new ConverterMainWindow();
+                    // ConverterMainWindow is a UserControl, so a window hosts it.
+                    Window window = new Window { Content = new ConverterMainWindow(), DataContext = new ConverterMainViewModel() };
                     window.Closed += (sender, e) => { IsOpen = false; };
                     window.Show();
                     // Set after Show, so a failure in Show leaves the flag false.

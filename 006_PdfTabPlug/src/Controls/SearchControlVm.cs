@@ -1,5 +1,4 @@
 using PelroDor.Pdf.Wpf;
-using PelroDor.Pdf.Wpf.AnnotTools;
 using PelroDor.Pdf.Wpf.EditTools;
 using PdfTabPlug.Enums;
 using PdfTabPlug.Windows;

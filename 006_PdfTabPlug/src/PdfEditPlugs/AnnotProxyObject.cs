@@ -9,7 +9,6 @@ using PelroDor.Pdf.Net.Annotations;
 using LantanexUI;
 using HandyControl.Data;
 using System.Security.RightsManagement;
-using PelroDor.Pdf.Rendering;
 
 namespace PdfTabPlug.PdfEditPlugs
 {

@@ -1,4 +1,3 @@
-using SoltaRel.Helper;
 using TorlaVex.AccountPay;
 using TorlaVex.Config.ConfigRelated;
 using System.Windows;

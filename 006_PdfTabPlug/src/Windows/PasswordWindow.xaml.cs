@@ -1,5 +1,4 @@
 using LantanexUI;
-using PdfTabPlug.Model;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

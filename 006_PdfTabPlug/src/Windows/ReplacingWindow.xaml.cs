@@ -1,8 +1,6 @@
 using HandyControl.Properties.Langs;
 using TorlaVex.Config.ConfigRelated;
-using TorlaVex.Config.Interface;
 using PelroDor.Pdf.Wpf.Controls;
-using PelroDor.Pdf.Wpf.ExtensionMethods;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -78,28 +78,37 @@ namespace PelroDor.Pdf.Wpf.Controls
         #region Properties
 
         /// <summary>
+        /// A dependency property, so a page can bind it; the field keeps the value for reads off the UI thread.
+        /// </summary>
+        public static readonly DependencyProperty DocumentProperty = DependencyProperty.Register(
+            nameof(Document), typeof(PdfDocument), typeof(PdfEditor),
+            new PropertyMetadata(null, (d, e) => ((PdfEditor)d).OnDocumentChanged((PdfDocument)e.NewValue)));
+
+        /// <summary>
         /// Setting a document clears the undo record and raises DocumentLoaded.
         /// </summary>
         public PdfDocument Document
         {
             get => _document;
-            set
+            set => SetValue(DocumentProperty, value);
+        }
+
+        private void OnDocumentChanged(PdfDocument value)
+        {
+            if (_document != null)
             {
-                if (_document != null)
-                {
-                    _document.Pages.CurrentPageChanged -= Pages_CurrentPageChanged;
-                }
-                _document = value;
-                if (_document != null)
-                {
-                    _document.Pages.CurrentPageChanged += Pages_CurrentPageChanged;
-                }
-                ClearRecord();
-                _horizontalOffset = 0;
-                _verticalOffset = 0;
-                UpdateDocLayout();
-                DocumentLoaded?.Invoke(this, EventArgs.Empty);
+                _document.Pages.CurrentPageChanged -= Pages_CurrentPageChanged;
             }
+            _document = value;
+            if (_document != null)
+            {
+                _document.Pages.CurrentPageChanged += Pages_CurrentPageChanged;
+            }
+            ClearRecord();
+            _horizontalOffset = 0;
+            _verticalOffset = 0;
+            UpdateDocLayout();
+            DocumentLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public float Zoom
