@@ -107,10 +107,22 @@ namespace PdfTabPlug
         /// <summary>
         /// 编辑模式
         /// </summary>
+        /// <remarks>
+        /// Set on the UI thread, also when the search worker sets it, so the editor has taken the
+        /// new tool when the setter returns.
+        /// </remarks>
         public EditMode EditMode
         {
             get => _editMode;
-            set => SetValue(ref _editMode, value, OnEditModeChanged);
+            set
+            {
+                if (!Application.Current.Dispatcher.CheckAccess())
+                {
+                    Application.Current.Dispatcher.Invoke(() => EditMode = value);
+                    return;
+                }
+                SetValue(ref _editMode, value, OnEditModeChanged);
+            }
         }
 
         private void OnEditModeChanged(EditMode newValue, EditMode oldValue)
