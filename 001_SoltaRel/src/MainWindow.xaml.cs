@@ -19,6 +19,9 @@ namespace SoltaRel
 
             homeFrame.Content = new StartPage { DataContext = new StartPageVm() };
             converterView.DataContext = new ConverterMainViewModel();
+
+            // The frame shows the page of the selected tab.
+            GlobalVm.Default.TabbarControlDataContext.TabItems.SelectedItemChanged += (sender, e) => pageFrame.Content = e.NewItem?.Page;
         }
 
         /// <summary>
