@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Drawing.Printing;
+using System.Runtime.InteropServices;
 using PelroDor.Pdf.Net;
 
 namespace PdfPrint;
@@ -139,9 +141,24 @@ public class XPrintDocument : PrintDocument
         return new RectangleF(area.Left + (area.Width - width) / 2, area.Top + (area.Height - height) / 2, width, height);
     }
 
+    /// <summary>
+    /// The engine renders the page at the graphics' resolution, at most 200 dots per inch, and
+    /// the image is drawn into the area.
+    /// </summary>
     private static void DrawPdfPage(Graphics g, PdfPage page, RectangleF area)
     {
-        g.FillRectangle(Brushes.White, area);
+        float scale = Math.Min(g.DpiX, 200f) / 100f;
+        var pdfBitmap = page.Render((int)Math.Ceiling(area.Width * scale), (int)Math.Ceiling(area.Height * scale));
+        using (var image = new Bitmap(pdfBitmap.Width, pdfBitmap.Height, PixelFormat.Format32bppArgb))
+        {
+            var data = image.LockBits(new Rectangle(0, 0, image.Width, image.Height), ImageLockMode.WriteOnly,
+                PixelFormat.Format32bppArgb);
+            for (int row = 0; row < image.Height; row++)
+                Marshal.Copy(pdfBitmap.Buffer, row * pdfBitmap.Stride, data.Scan0 + row * data.Stride,
+                    Math.Min(pdfBitmap.Stride, data.Stride));
+            image.UnlockBits(data);
+            g.DrawImage(image, area);
+        }
     }
 
     /// <summary>
