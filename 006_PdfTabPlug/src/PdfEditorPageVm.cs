@@ -394,6 +394,25 @@ namespace PdfTabPlug
 
         public override void Print()
         {
+            // The print window lists the tab's file; more PDF files can be added there. The tab's
+            // file opens with the password the tab was opened with.
+            var vm = new PdfPrint.XBulkPrintWindowVm
+            {
+                Filter = "PDF文件|*.pdf",
+                LoadPrintDocumentFunc = fileName =>
+                {
+                    var password = string.Equals(fileName, FilePath, StringComparison.OrdinalIgnoreCase) ? _password : null;
+                    var doc = new PdfOpenHelper().OpenDocument(fileName, password);
+                    return doc == null ? null : new PdfPrint.XPrintDocument(doc, Path.GetFileName(fileName));
+                }
+            };
+            var printDocument = vm.LoadPrintDocumentFunc(FilePath);
+            if (printDocument != null)
+            {
+                vm.XBulkPrintList.Add(new PdfPrint.XBulkPrintListItem { FullFileName = FilePath, Document = printDocument, IsChecked = true });
+                vm.CurrentPrintItem = vm.XBulkPrintList[0];
+            }
+            new PdfPrint.XBulkPrintWindow(vm) { Owner = Application.Current.MainWindow }.ShowDialog();
         }
 
         #endregion
