@@ -6,18 +6,11 @@ using Xunit;
 namespace SoltaRel.Tests
 {
     /// <summary>
-    /// Changes the process environment (the AppData folder), so it runs alone.
-    /// </summary>
-    [CollectionDefinition("AppData", DisableParallelization = true)]
-    public class AppDataCollection
-    {
-    }
-
-    /// <summary>
     /// Each case runs ABTestRelated in a domain whose program folder is a temp copy holding the
-    /// A/B config and appsettings.json (the channel) of the case; AppData points at a temp folder.
+    /// A/B config and appsettings.json (the channel) of the case; AppData points at a temp folder
+    /// (in the collection of the other tests that move it).
     /// </summary>
-    [Collection("AppData")]
+    [Collection("UserProfile")]
     public class ABTestTests
     {
         private const string Platforms = "\"platforms\":[\"OfficialWebsite3\",\"Cloud\"]";
