@@ -139,6 +139,8 @@ namespace SoltaRel.Extensions.API
             // AccountConfig.PackageName. A name that already exists gets a new path from
             // GetNewPathForDupes, so earlier results are not overwritten.
             string SavePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AccountConfig.PackageName + "\\CajConvert\\");
+            // The download below needs the folder; only the local converter's helper program made it.
+            System.IO.Directory.CreateDirectory(SavePath);
             convertInfo.SavePath = TorlaVex.Tool.Utils.FileNameCheckHelper.GetNewPathForDupes(SavePath + "\\" + TorlaVex.Tool.Utils.FileNameCheckHelper.RemoveSymbolsFromFileName(convertInfo.SourceFileName) + ".pdf");
             convertInfo.SaveFileName = System.IO.Path.GetFileNameWithoutExtension(convertInfo.SavePath);
             convertInfo.SaveExtension = "pdf";

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using ABTestManager;
+using CloudServices;
+using SoltaRel.Extensions.API;
+using SoltaRel.Extensions.Core;
+using TorlaVex.Config;
+using Xunit;
+
+namespace SoltaRel.Tests
+{
+    /// <summary>
+    /// The CAJ web conversion and the A/B config against the CloudServices stand-in on 127.0.0.1, with the user's
+    /// AppData in a temporary folder.
+    /// </summary>
+    [Collection("UserProfile")]
+    public class RemoteServicesTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "soltarel-remote-" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldConfigHome;
+        private readonly CloudServer _server;
+
+        public RemoteServicesTests()
+        {
+            _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Directory.CreateDirectory(_dir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "AppData"));
+            _server = new CloudServer(CloudServer.FreePort(), Path.Combine(_dir, "server"), Path.Combine(_dir, "ab.json"));
+            _server.Start();
+            AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] = _server.CajApiUrl;
+            AppRuntime.Default.Host.Config["RemoteServices:BaiduBosEndpoint"] = _server.BosEndpoint;
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        private string MakeCaj(string name)
+        {
+            string path = Path.Combine(_dir, name);
+            File.WriteAllBytes(path, Encoding.ASCII.GetBytes("CAJ test file"));
+            return path;
+        }
+
+        [Fact]
+        public async Task CajWebConversion_WritesPdf_AndReusesStoredToken()
+        {
+            string caj = MakeCaj("thesis.caj");
+
+            var first = await Caj2PdfWebApi.OpenFileCaj2PdfApi(caj);
+            var second = await Caj2PdfWebApi.OpenFileCaj2PdfApi(caj);
+
+            Assert.True(first.Item1, first.Item3);
+            Assert.True(second.Item1, second.Item3);
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(File.ReadAllBytes(first.Item2.SavePath), 0, 4));
+            Assert.True(File.Exists(second.Item2.SavePath));
+            Assert.NotEqual(first.Item2.SavePath, second.Item2.SavePath);
+            Assert.Equal(1, _server.LoginCount);
+        }
+
+        [Fact]
+        public async Task CajWebConversion_TokenRefusedOnAuth_GivesNotSignedInMessage()
+        {
+            SettingConfig.CajToken = "token-the-server-never-issued";
+            SettingConfig.CajTokenCreatTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+
+            var result = await Caj2PdfWebApi.OpenFileCaj2PdfApi(MakeCaj("paper.caj"));
+
+            Assert.False(result.Item1);
+            Assert.Equal("暂未登录或token已经过期", result.Item3);
+            Assert.Equal(0, _server.LoginCount);
+        }
+
+        [Fact]
+        public void ABRouleConfig_StoresTheRoleTheServedWeightsAllow()
+        {
+            File.WriteAllText(Path.Combine(_dir, "ab.json"),
+                "{\"abUseCajWebApi\":{\"isOpen\":\"1\",\"platforms\":[\"Cloud\"],\"ab_config\":[{\"a\":\"0\"},{\"b\":\"1\"}]}}");
+            // The program folder is a temp copy whose appsettings.json names the channel and points the A/B config at the stand-in.
+            string program = Path.Combine(_dir, "program");
+            Directory.CreateDirectory(program);
+            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
+            {
+                if (file.EndsWith(".dll") || file.EndsWith(".exe"))
+                {
+                    File.Copy(file, Path.Combine(program, Path.GetFileName(file)));
+                }
+            }
+            File.WriteAllText(Path.Combine(program, "appsettings.json"),
+                "{\"platform\":\"Cloud\",\"RemoteServices\":{\"ABTestConfigUrl\":\"" + _server.ABConfigUrl + "\"}}");
+            var domain = AppDomain.CreateDomain("ab", null, new AppDomainSetup { ApplicationBase = program + Path.DirectorySeparatorChar });
+            try
+            {
+                domain.DoCallBack(ABRouleConfigInDomain);
+                Assert.Equal("b", domain.GetData("role"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+            Assert.Equal("b", File.ReadAllText(Path.Combine(AccountConfig.AppDataPath, ABTestRelated.userRoleFoderName, ABTestRelated.abUseCajWebApi)));
+        }
+
+        private static void ABRouleConfigInDomain()
+        {
+            new ABTestRelated().ABRouleConfig();
+            AppDomain.CurrentDomain.SetData("role", ABTestAccountHelper.ABUseCajWebApi);
+        }
+    }
+}
