@@ -37,7 +37,7 @@ namespace Qiniu.Storage
     /// </summary>
     public class Zone
     {
-        public Zone(string upHost)
+        private Zone(string upHost)
         {
             UpHost = upHost;
         }
@@ -60,7 +60,7 @@ namespace Qiniu.Storage
         public bool UseCdnDomains { get; set; }
         public ChunkUnit ChunkSize { get; set; } = ChunkUnit.U512K;
 
-        public string UpHostUrl()
+        internal string UpHostUrl()
         {
             string host = Zone.UpHost.TrimEnd('/');
             return host.Contains("://") ? host : (UseHttps ? "https://" : "http://") + host;

@@ -19,7 +19,7 @@ namespace Qiniu.Util
         /// <summary>
         /// "AccessKey:urlsafe-base64(HMAC-SHA1(SecretKey, data))".
         /// </summary>
-        public string Sign(string data)
+        internal string Sign(string data)
         {
             using (HMACSHA1 hmac = new HMACSHA1(Encoding.UTF8.GetBytes(SecretKey ?? "")))
                 return AccessKey + ":" + Base64.UrlSafeBase64Encode(hmac.ComputeHash(Encoding.UTF8.GetBytes(data)));
@@ -38,7 +38,7 @@ namespace Qiniu.Util
         }
     }
 
-    public static class Base64
+    internal static class Base64
     {
         public static string UrlSafeBase64Encode(byte[] data) => Convert.ToBase64String(data).Replace('+', '-').Replace('/', '_');
     }

@@ -11,14 +11,14 @@ namespace org.ofdrw.converter
 {
     public static class ConvertHelper
     {
-        /// <summary>
-        /// The PDF backend last chosen; both backends write the same blank pages here.
-        /// </summary>
-        public static string Backend { get; private set; } = "PDFBox";
+        // Backend choice: both would write the same blank pages here, so there is nothing to switch.
+        public static void usePDFBox()
+        {
+        }
 
-        public static void usePDFBox() => Backend = "PDFBox";
-
-        public static void useIText() => Backend = "iText";
+        public static void useIText()
+        {
+        }
 
         /// <summary>
         /// Reads OFD.xml for the document root, then Document.xml for its Pages, and writes one page per listed page at the
