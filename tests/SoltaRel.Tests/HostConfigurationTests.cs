@@ -6,6 +6,7 @@ using Xunit;
 
 namespace SoltaRel.Tests
 {
+    [Collection("UserProfile")]
     public class HostConfigurationTests
     {
         [Fact]
