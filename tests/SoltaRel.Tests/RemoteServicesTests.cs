@@ -6,7 +6,9 @@ using ABTestManager;
 using CloudServices;
 using SoltaRel.Extensions.API;
 using SoltaRel.Extensions.Core;
+using SoltaRel.Extensions.Models;
 using TorlaVex.Config;
+using TorlaVex.Tool.Enums;
 using Xunit;
 
 namespace SoltaRel.Tests
@@ -74,6 +76,18 @@ namespace SoltaRel.Tests
             Assert.False(result.Item1);
             Assert.Equal("暂未登录或token已经过期", result.Item3);
             Assert.Equal(0, _server.LoginCount);
+        }
+
+        [Fact]
+        public async Task CajWebFallback_LeavesThePdfWhereTheSecondStageReadsIt()
+        {
+            var toWord = new FileConvertTaskModel(MakeCaj("chapter.caj"), Path.Combine(_dir, "out"), ConvertType.CAJ2Word, "docx");
+
+            var result = await Caj2PdfWebApi.ConvertCaj2PdfApi(toWord);
+
+            Assert.True(result.Item1, result.Item2);
+            Assert.True(File.Exists(toWord.Caj2PdfPath));
+            Assert.False(File.Exists(toWord.SaveFilePath));
         }
 
         [Fact]

@@ -102,7 +102,10 @@ namespace SoltaRel.Extensions.API
                             if (isGetDetailSucceed)
                             {
                                 //下载文件
-                                bool ret = await FileDownloadHelper.DownloadFileAsync(downloadUrl, fileConvertTask.SaveFilePath);
+                                // CAJ to PDF is the result itself; the other types read Caj2PdfPath next.
+                                string pdfPath = fileConvertTask.ConvertType == TorlaVex.Tool.Enums.ConvertType.CAJtoPDF ? fileConvertTask.SaveFilePath : fileConvertTask.Caj2PdfPath;
+                                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(pdfPath));
+                                bool ret = await FileDownloadHelper.DownloadFileAsync(downloadUrl, pdfPath);
                                 return Tuple.Create(ret, ErrorInfo);
                             }
                         }
