@@ -402,8 +402,8 @@ namespace SoltaRel.ViewModels
                         case SidebarFileItems.RecentItems:
 
                             #region RecentItems
-                            List<FileHistoryItem> historyItems = FileHistoryHelper.RecentFiles.GetItems(loadThumbnail: false);
-                            List<FileHistoryItem> favoriteItems = FileHistoryHelper.MyFavorites.GetItems(loadThumbnail: false);
+                            List<FileHistoryItem> historyItems = FileHistoryHelper.RecentFiles.GetItems(cache: false);
+                            List<FileHistoryItem> favoriteItems = FileHistoryHelper.MyFavorites.GetItems(cache: false);
 
                             if (historyItems != null && historyItems.Count() > 0)
                             {
@@ -453,7 +453,7 @@ namespace SoltaRel.ViewModels
                         case SidebarFileItems.MyFavorites:
 
                             #region MyFavorites
-                            List<FileHistoryItem> itemsFavorite = FileHistoryHelper.MyFavorites.GetItems(loadThumbnail: false);
+                            List<FileHistoryItem> itemsFavorite = FileHistoryHelper.MyFavorites.GetItems(cache: false);
 
                             if (itemsFavorite != null && itemsFavorite.Count() > 0)
                             {

@@ -167,12 +167,12 @@ namespace SoltaRel.Extensions.Helpers
         /// <summary>
         /// 获取项目列表
         /// </summary>
-        /// <param name="loadThumbnail">是否使用缓存项</param>
+        /// <param name="cache">是否使用缓存项</param>
         /// <returns></returns>
-        public List<FileHistoryItem> GetItems(bool loadThumbnail = true)
+        public List<FileHistoryItem> GetItems(bool cache = true)
         {
-            // Pass false to force a reread of the config file.
-            if (_items != null && loadThumbnail)
+            // Pass cache false to force a reread of the config file.
+            if (_items != null && cache)
             {
                 return _items;
             }
