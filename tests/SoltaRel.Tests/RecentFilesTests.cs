@@ -51,10 +51,10 @@ namespace SoltaRel.Tests
             recent.AddItem("/DOCS/A.PDF", "");
 
             // A repeat (any case) moves to the front instead of being listed twice.
-            Assert.Equal(new[] { "/DOCS/A.PDF", "/docs/b.pdf" }, recent.GetItems(loadThumbnail: false).Select(p => p.FileName));
+            Assert.Equal(new[] { "/DOCS/A.PDF", "/docs/b.pdf" }, recent.GetItems(cache: false).Select(p => p.FileName));
 
             recent.RemoveItem("/docs/a.pdf");
-            Assert.Equal(new[] { "/docs/b.pdf" }, recent.GetItems(loadThumbnail: false).Select(p => p.FileName));
+            Assert.Equal(new[] { "/docs/b.pdf" }, recent.GetItems(cache: false).Select(p => p.FileName));
 
             recent.Clear();
             Assert.False(File.Exists(recent.ConfigFileName));
@@ -73,11 +73,11 @@ namespace SoltaRel.Tests
                 favourites.AddItem($"/docs/{i}.pdf", "");
             }
 
-            var items = recent.GetItems(loadThumbnail: false);
+            var items = recent.GetItems(cache: false);
             Assert.Equal(100, items.Count);
             Assert.Equal("/docs/100.pdf", items.First().FileName);
             Assert.DoesNotContain(items, p => p.FileName == "/docs/0.pdf");
-            Assert.Equal(101, favourites.GetItems(loadThumbnail: false).Count);
+            Assert.Equal(101, favourites.GetItems(cache: false).Count);
         }
     }
 }
