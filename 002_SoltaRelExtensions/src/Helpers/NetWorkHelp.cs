@@ -1,5 +1,4 @@
-using System;
-using System.Runtime.InteropServices;
+using SoltaRel.Extensions.API;
 
 namespace SoltaRel.Extensions.Helpers
 {
@@ -8,23 +7,9 @@ namespace SoltaRel.Extensions.Helpers
     /// </summary>
     public static class NetWorkHelp
     {
-        [DllImport("wininet.dll")]
-        private extern static bool InternetGetConnectedState(int Description, int ReservedValue);
-
         /// <summary>
-        /// 检查网络是否连接
+        /// 检查网络是否连接, as the CAJ web conversion checks it
         /// </summary>
-        public static bool IsConnectInternet()
-        {
-            try
-            {
-                int Description = 0;
-                return InternetGetConnectedState(Description, 0);
-            }
-            catch (Exception)
-            {
-                return false;
-            }
-        }
+        public static bool IsConnectInternet() => Caj2PdfWebApi.IsConnectInternet();
     }
 }
