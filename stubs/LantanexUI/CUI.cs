@@ -120,26 +120,27 @@ namespace LantanexUI
             Thread.CurrentThread.CurrentCulture = culture;
         }
 
-        // Typed object so that loading CUI needs no WPF type (GetLang also runs where WPF is missing).
-        private static object _appLanguage;
-
         /// <summary>
-        /// Merges the language dictionary at the pack URI into the application's resources in
-        /// place of the one merged before.
+        /// Merges the language dictionary at the pack URI into the application's resources, after
+        /// the ones merged before, so its keys win and keys it lacks keep their earlier text. A
+        /// language that has no dictionary leaves the resources as they are.
         /// </summary>
         public static void SetAppLanguage(string uri)
         {
             var app = Application.Current;
             if (app == null)
                 return;
-            var dictionary = LoadXaml<ResourceDictionary>(uri);
-            if (dictionary == null)
+            ResourceDictionary dictionary;
+            try
+            {
+                dictionary = LoadXaml<ResourceDictionary>(uri);
+            }
+            catch (System.IO.IOException)
+            {
                 return;
-            var merged = app.Resources.MergedDictionaries;
-            if (_appLanguage != null)
-                merged.Remove((ResourceDictionary)_appLanguage);
-            merged.Add(dictionary);
-            _appLanguage = dictionary;
+            }
+            if (dictionary != null)
+                app.Resources.MergedDictionaries.Add(dictionary);
         }
 
         /// <summary>

@@ -1,6 +1,11 @@
 using SoltaRel.ViewModels;
+using LantanexUI;
+using System;
+using System.Globalization;
+using System.IO;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using SoltaRel.Extensions.Models;
 
 namespace SoltaRel.Pages
@@ -68,6 +73,23 @@ namespace SoltaRel.Pages
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             return item is FilePreviewItem ? FileBtnTemplate : OpenBtnTemplate;
+        }
+    }
+
+    /// <summary>
+    /// A tile's preview picture, read into memory so that its file stays free to be replaced or
+    /// deleted (a path bound straight to Image.Source keeps the file open).
+    /// </summary>
+    public class PreviewImageConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return value is string path && File.Exists(path) ? CUI.LoadImage(path, 200) : null;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
         }
     }
 }
