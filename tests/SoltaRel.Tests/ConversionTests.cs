@@ -18,28 +18,11 @@ namespace SoltaRel.Tests
     /// The converter's local jobs (image to PDF, OFD to PDF). PDF to image renders through WPF
     /// (BitmapEncoder) and the other jobs call remote services, so they have no test here.
     /// </summary>
-    [Collection("UserProfile")]
-    public class ConversionTests : IDisposable
+    public class ConversionTests : TempProfileTest
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "soltarel-conv-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public ConversionTests()
-        {
-            Directory.CreateDirectory(_dir);
-            // The roaming AppData folder (Mono: XDG_CONFIG_HOME) points into the temp folder.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "appdata"));
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
-            Directory.Delete(_dir, true);
-        }
-
         private string MakeImage(string name, int width, int height)
         {
-            var path = Path.Combine(_dir, name);
+            var path = Path.Combine(Dir, name);
             using (var bmp = new Bitmap(width, height))
             {
                 using (var g = Graphics.FromImage(bmp))
@@ -61,7 +44,7 @@ namespace SoltaRel.Tests
         [Fact]
         public async Task Image2PDF_OneA4PagePerImage_MergedIntoTheFirstTasksFile()
         {
-            var outDir = Path.Combine(_dir, "out");
+            var outDir = Path.Combine(Dir, "out");
             var first = new FileConvertTaskModel(MakeImage("first.png", 1200, 2000), outDir, ConvertType.Img2PDF, "pdf");
             var second = new FileConvertTaskModel(MakeImage("second.png", 300, 200), outDir, ConvertType.Img2PDF, "pdf");
 
@@ -89,8 +72,8 @@ namespace SoltaRel.Tests
         [Fact]
         public async Task Image2PDF_MissingSource_ReportsItAndWritesNothing()
         {
-            var outDir = Path.Combine(_dir, "out");
-            var model = new FileConvertTaskModel(Path.Combine(_dir, "gone.png"), outDir, ConvertType.Img2PDF, "pdf");
+            var outDir = Path.Combine(Dir, "out");
+            var model = new FileConvertTaskModel(Path.Combine(Dir, "gone.png"), outDir, ConvertType.Img2PDF, "pdf");
 
             var result = await Image2PDF.Image2PDFConvert(model, A4Portrait());
 
@@ -103,7 +86,7 @@ namespace SoltaRel.Tests
         [Fact]
         public void OFD2PDF_LocalPackage_WritesAPdfWhereItReports()
         {
-            var ofd = Path.Combine(_dir, "invoice.ofd");
+            var ofd = Path.Combine(Dir, "invoice.ofd");
             using (var zip = ZipFile.Open(ofd, ZipArchiveMode.Create))
             {
                 void Add(string name, string xml)
@@ -125,7 +108,7 @@ namespace SoltaRel.Tests
             Assert.Equal("invoice", info.SourceFileName);
             Assert.Equal("pdf", info.SaveExtension);
             var pdf = info.SavePath.Replace('\\', '/');
-            Assert.StartsWith(Path.Combine(_dir, "appdata"), pdf);
+            Assert.StartsWith(AppData, pdf);
             Assert.True(File.Exists(pdf));
             var reader = new PdfReader(pdf);
             Assert.Equal(2, reader.NumberOfPages);

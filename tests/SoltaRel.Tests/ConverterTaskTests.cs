@@ -16,32 +16,18 @@ namespace SoltaRel.Tests
     /// CAJ converter is told to write. The converter itself (CajConverter.exe) is not here, so its
     /// run fails after the settings file is written.
     /// </summary>
-    [Collection("UserProfile")]
-    public class ConverterTaskTests : IDisposable
+    public class ConverterTaskTests : TempProfileTest
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "soltarel-task-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-        private readonly string _appData;
-
         public ConverterTaskTests()
         {
-            _appData = Path.Combine(_dir, "appdata");
-            Directory.CreateDirectory(Path.Combine(_appData, AccountConfig.PackageName));
-            // The roaming AppData folder (Mono: XDG_CONFIG_HOME) points into the temp folder.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _appData);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
-            Directory.Delete(_dir, true);
+            Directory.CreateDirectory(Path.Combine(AppData, AccountConfig.PackageName));
         }
 
         private static string Normal(string path) => Path.GetFullPath(path.Replace('\\', '/'));
 
         private string Source(string name)
         {
-            var path = Path.Combine(_dir, name);
+            var path = Path.Combine(Dir, name);
             File.WriteAllText(path, "x");
             return path;
         }
@@ -49,14 +35,14 @@ namespace SoltaRel.Tests
         [Fact]
         public void MenuTypesMakeCajAndPdfJobs_WithTheirPaths()
         {
-            var outDir = Path.Combine(_dir, "out");
+            var outDir = Path.Combine(Dir, "out");
 
             var caj = new FileConvertTaskModel(Source("report.caj"), outDir, ConvertType.CAJ2Img, "png");
             Assert.Equal(ConvertType.CAJtoImg, caj.ConvertType);
             Assert.Equal(ConverterFileType.CajConverter, caj.ConverterFileType);
             Assert.Equal(Normal(Path.Combine(outDir, "report.png")), Normal(caj.SaveFilePath));
             Assert.Equal("report.png", caj.SaveFileName);
-            Assert.Equal(Normal(Path.Combine(_appData, AccountConfig.PackageName, "CajConvert", "report.pdf")), Normal(caj.Caj2PdfPath));
+            Assert.Equal(Normal(Path.Combine(AppData, AccountConfig.PackageName, "CajConvert", "report.pdf")), Normal(caj.Caj2PdfPath));
             Assert.True(Directory.Exists(outDir));
 
             var pdf = new FileConvertTaskModel(Source("paper.pdf"), outDir, ConvertType.PDF2WORD, "docx");
@@ -68,7 +54,7 @@ namespace SoltaRel.Tests
         [Fact]
         public async Task LocalCajConverter_PdfGoesToSaveFilePath_OtherTypesToCaj2PdfPath()
         {
-            var outDir = Path.Combine(_dir, "out");
+            var outDir = Path.Combine(Dir, "out");
 
             var toPdf = new FileConvertTaskModel(Source("a.caj"), outDir, ConvertType.CAJ2PDF, "pdf");
             Assert.False(await Caj2PdfConvert.CajConvert(toPdf));

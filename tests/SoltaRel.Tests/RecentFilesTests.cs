@@ -10,33 +10,15 @@ namespace SoltaRel.Tests
     /// Recent files and favourites (FileHistoryHelper) under a temp AppData folder. The entries
     /// with a preview picture (AddItem with a BitmapSource) need PresentationCore: not tested.
     /// </summary>
-    [Collection("UserProfile")]
-    public class RecentFilesTests : IDisposable
+    public class RecentFilesTests : TempProfileTest
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "soltarel-recent-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-
-        public RecentFilesTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _dir);
-        }
-
-        public void Dispose()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
-            if (Directory.Exists(_dir))
-            {
-                Directory.Delete(_dir, true);
-            }
-        }
-
         /// <summary>
         /// The stores are created once per process: point them at this test's folder.
         /// </summary>
         private FileHistoryHelper Fresh(FileHistoryHelper store, string name)
         {
-            store.ConfigFileName = Path.Combine(_dir, name + ".json");
-            store.PreviewImageFolder = Path.Combine(_dir, "PreviewImages", name);
+            store.ConfigFileName = Path.Combine(Dir, name + ".json");
+            store.PreviewImageFolder = Path.Combine(Dir, "PreviewImages", name);
             store.Clear();
             return store;
         }

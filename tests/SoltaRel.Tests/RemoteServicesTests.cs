@@ -17,34 +17,27 @@ namespace SoltaRel.Tests
     /// The CAJ web conversion and the A/B config against the CloudServices stand-in on 127.0.0.1, with the user's
     /// AppData in a temporary folder.
     /// </summary>
-    [Collection("UserProfile")]
-    public class RemoteServicesTests : IDisposable
+    public class RemoteServicesTests : TempProfileTest
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "soltarel-remote-" + Guid.NewGuid().ToString("N"));
-        private readonly string _oldConfigHome;
         private readonly CloudServer _server;
 
         public RemoteServicesTests()
         {
-            _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Directory.CreateDirectory(_dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(_dir, "AppData"));
-            _server = new CloudServer(CloudServer.FreePort(), Path.Combine(_dir, "server"), Path.Combine(_dir, "ab.json"));
+            _server = new CloudServer(CloudServer.FreePort(), Path.Combine(Dir, "server"), Path.Combine(Dir, "ab.json"));
             _server.Start();
             AppRuntime.Default.Host.Config["RemoteServices:CajConvertApi"] = _server.CajApiUrl;
             AppRuntime.Default.Host.Config["RemoteServices:BaiduBosEndpoint"] = _server.BosEndpoint;
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             _server.Dispose();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
-            try { Directory.Delete(_dir, true); } catch (IOException) { }
+            base.Dispose();
         }
 
         private string MakeCaj(string name)
         {
-            string path = Path.Combine(_dir, name);
+            string path = Path.Combine(Dir, name);
             File.WriteAllBytes(path, Encoding.ASCII.GetBytes("CAJ test file"));
             return path;
         }
@@ -81,7 +74,7 @@ namespace SoltaRel.Tests
         [Fact]
         public async Task CajWebFallback_LeavesThePdfWhereTheSecondStageReadsIt()
         {
-            var toWord = new FileConvertTaskModel(MakeCaj("chapter.caj"), Path.Combine(_dir, "out"), ConvertType.CAJ2Word, "docx");
+            var toWord = new FileConvertTaskModel(MakeCaj("chapter.caj"), Path.Combine(Dir, "out"), ConvertType.CAJ2Word, "docx");
 
             var result = await Caj2PdfWebApi.ConvertCaj2PdfApi(toWord);
 
@@ -93,30 +86,11 @@ namespace SoltaRel.Tests
         [Fact]
         public void ABRouleConfig_StoresTheRoleTheServedWeightsAllow()
         {
-            File.WriteAllText(Path.Combine(_dir, "ab.json"),
+            File.WriteAllText(Path.Combine(Dir, "ab.json"),
                 "{\"abUseCajWebApi\":{\"isOpen\":\"1\",\"platforms\":[\"Cloud\"],\"ab_config\":[{\"a\":\"0\"},{\"b\":\"1\"}]}}");
-            // The program folder is a temp copy whose appsettings.json names the channel and points the A/B config at the stand-in.
-            string program = Path.Combine(_dir, "program");
-            Directory.CreateDirectory(program);
-            foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory))
-            {
-                if (file.EndsWith(".dll") || file.EndsWith(".exe"))
-                {
-                    File.Copy(file, Path.Combine(program, Path.GetFileName(file)));
-                }
-            }
-            File.WriteAllText(Path.Combine(program, "appsettings.json"),
-                "{\"platform\":\"Cloud\",\"RemoteServices\":{\"ABTestConfigUrl\":\"" + _server.ABConfigUrl + "\"}}");
-            var domain = AppDomain.CreateDomain("ab", null, new AppDomainSetup { ApplicationBase = program + Path.DirectorySeparatorChar });
-            try
-            {
-                domain.DoCallBack(ABRouleConfigInDomain);
-                Assert.Equal("b", domain.GetData("role"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
+            // The program's appsettings.json names the channel and points the A/B config at the stand-in.
+            string program = ProgramFolder("{\"platform\":\"Cloud\",\"RemoteServices\":{\"ABTestConfigUrl\":\"" + _server.ABConfigUrl + "\"}}");
+            Assert.Equal(new object[] { "b" }, RunInProgram(program, ABRouleConfigInDomain, new[] { "role" }));
             Assert.Equal("b", File.ReadAllText(Path.Combine(AccountConfig.AppDataPath, ABTestRelated.userRoleFoderName, ABTestRelated.abUseCajWebApi)));
         }
 
