@@ -50,13 +50,7 @@ namespace PelroDor.Pdf.Net.Annotations
 
         public PdfTypeDictionary Dictionary { get; }
 
-        public string Subtype => Dictionary["Subtype"] as string;
-
-        public string Name
-        {
-            get => Dictionary["NM"] as string;
-            set => Dictionary["NM"] = value;
-        }
+        public string Name => Dictionary["NM"] as string;
 
         public FS_RECTF Rectangle
         {
@@ -114,20 +108,10 @@ namespace PelroDor.Pdf.Net.Annotations
             set => Dictionary["T"] = value;
         }
 
-        public string Subject
-        {
-            get => Dictionary["Subj"] as string;
-            set => Dictionary["Subj"] = value;
-        }
-
         /// <summary>
         /// The annotation this one replies to (/IRT), null for a root annotation.
         /// </summary>
-        public PdfAnnotation RelationshipAnnotation
-        {
-            get => FindByDictionary(Dictionary["IRT"] as PdfTypeDictionary);
-            set => Dictionary["IRT"] = value?.Dictionary;
-        }
+        public PdfAnnotation RelationshipAnnotation => FindByDictionary(Dictionary["IRT"] as PdfTypeDictionary);
 
         /// <summary>
         /// The popup on this page whose /Parent is this annotation, else the one /Popup names.
@@ -164,17 +148,11 @@ namespace PelroDor.Pdf.Net.Annotations
         public PdfTextAnnotation(PdfPage page, IconNames icon, FS_COLOR color, string contents, string subject, float x, float y)
             : base(page, "Text")
         {
-            StandardIconName = icon;
+            Dictionary["Name"] = icon.ToString();
             Color = color;
             Contents = contents;
-            Subject = subject;
+            Dictionary["Subj"] = subject;
             Rectangle = new FS_RECTF(x, y, x + IconSize, y - IconSize);
-        }
-
-        public IconNames StandardIconName
-        {
-            get => Enum.TryParse<IconNames>(Dictionary["Name"] as string, out var icon) ? icon : IconNames.Note;
-            set => Dictionary["Name"] = value.ToString();
         }
     }
 
@@ -195,7 +173,7 @@ namespace PelroDor.Pdf.Net.Annotations
             : base(page, "Popup")
         {
             Parent = parent;
-            IsOpen = isOpen;
+            Dictionary["Open"] = isOpen;
             if (parent != null)
             {
                 var rect = parent.Rectangle;
@@ -213,20 +191,10 @@ namespace PelroDor.Pdf.Net.Annotations
             set => Dictionary["Parent"] = value?.Dictionary;
         }
 
-        public bool IsOpen
-        {
-            get => Dictionary["Open"] is bool open && open;
-            set => Dictionary["Open"] = value;
-        }
-
         /// <summary>
         /// The author: the popup's own /T, else its parent's.
         /// </summary>
-        public string Text
-        {
-            get => Dictionary["T"] as string ?? (Parent as PdfMarkupAnnotation)?.Text;
-            set => Dictionary["T"] = value;
-        }
+        public string Text => Dictionary["T"] as string ?? (Parent as PdfMarkupAnnotation)?.Text;
 
         /// <summary>
         /// The popup's own /Contents, else its parent's.
@@ -289,12 +257,6 @@ namespace PelroDor.Pdf.Net.Annotations
     /// </summary>
     public class PdfAnnotationCollection : Collection<PdfAnnotation>
     {
-        public PdfAnnotationCollection(PdfPage page)
-        {
-            Page = page;
-        }
-
-        public PdfPage Page { get; }
     }
 }
 

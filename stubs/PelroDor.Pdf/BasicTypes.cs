@@ -11,9 +11,9 @@ namespace PelroDor.Pdf
             Y = y;
         }
 
-        public float X { get; set; }
+        public float X { get; }
 
-        public float Y { get; set; }
+        public float Y { get; }
 
         public bool Equals(FS_POINTF other) => X == other.X && Y == other.Y;
 
@@ -24,8 +24,6 @@ namespace PelroDor.Pdf
         public static bool operator ==(FS_POINTF a, FS_POINTF b) => a.Equals(b);
 
         public static bool operator !=(FS_POINTF a, FS_POINTF b) => !a.Equals(b);
-
-        public override string ToString() => $"({X}, {Y})";
     }
 
     public struct FS_VECTORF
@@ -36,9 +34,9 @@ namespace PelroDor.Pdf
             Y = y;
         }
 
-        public float X { get; set; }
+        public float X { get; }
 
-        public float Y { get; set; }
+        public float Y { get; }
     }
 
     /// <summary>
@@ -74,12 +72,6 @@ namespace PelroDor.Pdf
         public override bool Equals(object obj) => obj is FS_RECTF other && Equals(other);
 
         public override int GetHashCode() => (left, top, right, bottom).GetHashCode();
-
-        public static bool operator ==(FS_RECTF a, FS_RECTF b) => a.Equals(b);
-
-        public static bool operator !=(FS_RECTF a, FS_RECTF b) => !a.Equals(b);
-
-        public override string ToString() => $"[{left}, {top}, {right}, {bottom}]";
     }
 
     /// <summary>
@@ -98,7 +90,7 @@ namespace PelroDor.Pdf
         public float x1, y1, x2, y2, x3, y3, x4, y4;
     }
 
-    public struct FS_COLOR : IEquatable<FS_COLOR>
+    public struct FS_COLOR
     {
         public FS_COLOR(int a, int r, int g, int b)
         {
@@ -108,26 +100,18 @@ namespace PelroDor.Pdf
             B = b;
         }
 
-        public int A { get; set; }
+        public int A { get; }
 
-        public int R { get; set; }
+        public int R { get; }
 
-        public int G { get; set; }
+        public int G { get; }
 
-        public int B { get; set; }
-
-        public bool Equals(FS_COLOR other) => A == other.A && R == other.R && G == other.G && B == other.B;
-
-        public override bool Equals(object obj) => obj is FS_COLOR other && Equals(other);
-
-        public override int GetHashCode() => (A, R, G, B).GetHashCode();
+        public int B { get; }
     }
 
     public enum SaveFlags
     {
-        Incremental = 1,
         NoIncremental = 2,
-        RemoveSecurity = 3,
     }
 }
 
@@ -139,12 +123,6 @@ namespace PelroDor.Pdf.Enums
     public enum IconNames
     {
         Note,
-        Comment,
-        Key,
-        Help,
-        NewParagraph,
-        Paragraph,
-        Insert,
     }
 }
 
@@ -155,11 +133,6 @@ namespace PelroDor.Pdf.Net.Exceptions
     /// </summary>
     public class InvalidPasswordException : Exception
     {
-        public InvalidPasswordException()
-            : base("The document needs a password, and the one given does not open it.")
-        {
-        }
-
         public InvalidPasswordException(Exception innerException)
             : base("The document needs a password, and the one given does not open it.", innerException)
         {

@@ -2,7 +2,45 @@
 
 namespace PelroDor.Pdf.Net.Annotations
 {
-    public class PdfInkAnnotation : PdfMarkupAnnotation
+    /// <summary>
+    /// What the drawn annotations share: their line width.
+    /// </summary>
+    public abstract class PdfDrawAnnotation : PdfMarkupAnnotation
+    {
+        protected PdfDrawAnnotation(PdfPage page, string subtype) : base(page, subtype)
+        {
+        }
+
+        /// <summary>
+        /// Line width (/BS /W) in page units.
+        /// </summary>
+        public float BorderWidth
+        {
+            get => Dictionary["BS"] is float width ? width : 1f;
+            set => Dictionary["BS"] = value;
+        }
+    }
+
+    /// <summary>
+    /// What the closed shapes share besides the line width: their fill.
+    /// </summary>
+    public abstract class PdfShapeAnnotation : PdfDrawAnnotation
+    {
+        protected PdfShapeAnnotation(PdfPage page, string subtype) : base(page, subtype)
+        {
+        }
+
+        /// <summary>
+        /// Fill colour (/IC); null leaves the shape unfilled.
+        /// </summary>
+        public FS_COLOR? InteriorColor
+        {
+            get => Dictionary["IC"] as FS_COLOR?;
+            set => Dictionary["IC"] = value;
+        }
+    }
+
+    public class PdfInkAnnotation : PdfDrawAnnotation
     {
         public PdfInkAnnotation(PdfPage page) : base(page, "Ink")
         {
@@ -16,18 +54,9 @@ namespace PelroDor.Pdf.Net.Annotations
             get => Dictionary["InkList"] as FS_POINTF[][];
             set => Dictionary["InkList"] = value;
         }
-
-        /// <summary>
-        /// Line width (/BS /W) in page units.
-        /// </summary>
-        public float BorderWidth
-        {
-            get => Dictionary["BS"] is float width ? width : 1f;
-            set => Dictionary["BS"] = value;
-        }
     }
 
-    public class PdfLineAnnotation : PdfMarkupAnnotation
+    public class PdfLineAnnotation : PdfDrawAnnotation
     {
         public PdfLineAnnotation(PdfPage page) : base(page, "Line")
         {
@@ -50,52 +79,19 @@ namespace PelroDor.Pdf.Net.Annotations
             get => Dictionary["LE"] as string;
             set => Dictionary["LE"] = value;
         }
-
-        public float BorderWidth
-        {
-            get => Dictionary["BS"] is float width ? width : 1f;
-            set => Dictionary["BS"] = value;
-        }
     }
 
-    public class PdfSquareAnnotation : PdfMarkupAnnotation
+    public class PdfSquareAnnotation : PdfShapeAnnotation
     {
         public PdfSquareAnnotation(PdfPage page) : base(page, "Square")
         {
         }
-
-        /// <summary>
-        /// Fill colour (/IC); null leaves the shape unfilled.
-        /// </summary>
-        public FS_COLOR? InteriorColor
-        {
-            get => Dictionary["IC"] as FS_COLOR?;
-            set => Dictionary["IC"] = value;
-        }
-
-        public float BorderWidth
-        {
-            get => Dictionary["BS"] is float width ? width : 1f;
-            set => Dictionary["BS"] = value;
-        }
     }
 
-    public class PdfCircleAnnotation : PdfMarkupAnnotation
+    public class PdfCircleAnnotation : PdfShapeAnnotation
     {
         public PdfCircleAnnotation(PdfPage page) : base(page, "Circle")
         {
-        }
-
-        public FS_COLOR? InteriorColor
-        {
-            get => Dictionary["IC"] as FS_COLOR?;
-            set => Dictionary["IC"] = value;
-        }
-
-        public float BorderWidth
-        {
-            get => Dictionary["BS"] is float width ? width : 1f;
-            set => Dictionary["BS"] = value;
         }
     }
 }

@@ -162,8 +162,6 @@ namespace PelroDor.Pdf.Net
 
         public event EventHandler CurrentPageChanged;
 
-        public event EventHandler<PageCollectionChangedEventArgs> PageInserted;
-
         public int Count => _pages.Count;
 
         public PdfPage this[int index] => _pages[index];
@@ -198,7 +196,6 @@ namespace PelroDor.Pdf.Net
             var page = new PdfPage(Document, width, height, null);
             _pages.Insert(index, page);
             Document.PagesChanged = true;
-            PageInserted?.Invoke(this, new PageCollectionChangedEventArgs(index, page));
             return page;
         }
 
@@ -211,26 +208,13 @@ namespace PelroDor.Pdf.Net
             Document.PagesChanged = true;
         }
 
-        public int IndexOf(PdfPage page) => _pages.IndexOf(page);
+        internal int IndexOf(PdfPage page) => _pages.IndexOf(page);
 
         internal void Add(PdfPage page) => _pages.Add(page);
 
         public IEnumerator<PdfPage> GetEnumerator() => _pages.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-    }
-
-    public class PageCollectionChangedEventArgs : EventArgs
-    {
-        public PageCollectionChangedEventArgs(int pageIndex, PdfPage page)
-        {
-            PageIndex = pageIndex;
-            Page = page;
-        }
-
-        public int PageIndex { get; }
-
-        public PdfPage Page { get; }
     }
 
     public class PdfPage
@@ -268,7 +252,7 @@ namespace PelroDor.Pdf.Net
         {
             if (Annots == null)
             {
-                Annots = new PdfAnnotationCollection(this);
+                Annots = new PdfAnnotationCollection();
             }
         }
 
@@ -395,8 +379,6 @@ namespace PelroDor.Pdf.Net
             }
         }
 
-        public int CountChars => _boxes.Count;
-
         public string GetText() => _chars.ToString();
 
         public string GetText(int index, int count) => _chars.ToString(index, count);
@@ -454,18 +436,12 @@ namespace PelroDor.Pdf.Net
 
     public class PdfDestination
     {
-        public PdfDestination(int pageIndex, float? left, float? top)
+        public PdfDestination(int pageIndex)
         {
             PageIndex = pageIndex;
-            Left = left;
-            Top = top;
         }
 
         public int PageIndex { get; }
-
-        public float? Left { get; }
-
-        public float? Top { get; }
     }
 
     public class PdfBookmark
@@ -491,9 +467,7 @@ namespace PelroDor.Pdf.Net
             PdfDestination destination = null;
             if (node is Pig.Outline.DocumentBookmarkNode documentNode)
             {
-                var coordinates = documentNode.Destination?.Coordinates;
-                destination = new PdfDestination(documentNode.PageNumber - 1,
-                    (float?)coordinates?.Left, (float?)coordinates?.Top);
+                destination = new PdfDestination(documentNode.PageNumber - 1);
             }
             return new PdfBookmark(node.Title, destination, node.Children.Select(FromNode));
         }

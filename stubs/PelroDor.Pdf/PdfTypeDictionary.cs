@@ -22,14 +22,9 @@ namespace PelroDor.Pdf.Net.BasicTypes
 
         public IntPtr Handle { get; }
 
-        public bool IsDisposed { get; private set; }
-
         public abstract PdfTypeBase Clone(bool cloneIndirect = false);
 
-        public virtual void Dispose()
-        {
-            IsDisposed = true;
-        }
+        public abstract void Dispose();
     }
 
     /// <summary>
@@ -39,8 +34,6 @@ namespace PelroDor.Pdf.Net.BasicTypes
     public class PdfTypeDictionary : PdfTypeBase
     {
         private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
-
-        public static PdfTypeDictionary Create() => new PdfTypeDictionary();
 
         public object this[string key]
         {
@@ -58,13 +51,7 @@ namespace PelroDor.Pdf.Net.BasicTypes
             }
         }
 
-        public IEnumerable<string> Keys => _items.Keys;
-
-        public int Count => _items.Count;
-
         public bool ContainsKey(string key) => _items.ContainsKey(key);
-
-        public bool Remove(string key) => _items.Remove(key);
 
         /// <summary>
         /// A new dictionary with the same entries; entries that are PDF objects (the /Parent or
@@ -83,7 +70,6 @@ namespace PelroDor.Pdf.Net.BasicTypes
         public override void Dispose()
         {
             _items.Clear();
-            base.Dispose();
         }
     }
 }

@@ -27,12 +27,6 @@ namespace PelroDor.Pdf.Wpf.Controls
 
     public class PagesRenderedContext
     {
-        public PagesRenderedContext(System.Collections.Generic.IReadOnlyList<int> visiblePageIndexes)
-        {
-            VisiblePageIndexes = visiblePageIndexes;
-        }
-
-        public System.Collections.Generic.IReadOnlyList<int> VisiblePageIndexes { get; }
     }
 
     /// <summary>

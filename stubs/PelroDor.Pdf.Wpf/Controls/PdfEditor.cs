@@ -63,15 +63,9 @@ namespace PelroDor.Pdf.Wpf.Controls
 
         public event EventHandler CanRedoChanged;
 
-        public event EventHandler<TransactionDoneEventArgs> TransactionDone;
-
         public event EventHandler<TransactionUndoneEventArgs> Undone;
 
         public event EventHandler<TransactionDoneEventArgs> Redone;
-
-        public event EventHandler<PageContentChangedEventArgs> PageContentChanged;
-
-        public event EventHandler<EditToolChangedEventArgs> EditToolChanged;
 
         #endregion
 
@@ -346,7 +340,7 @@ namespace PelroDor.Pdf.Wpf.Controls
                 drawingContext.DrawRectangle(Brushes.White, border, pageRect);
                 foreach (var plugin in Plugins.ToArray())
                 {
-                    plugin.RenderPage(new RenderPageContext(pageIndex, pageRect, drawingContext));
+                    plugin.RenderPage(new RenderPageContext(pageIndex, drawingContext));
                 }
             }
 
@@ -362,7 +356,7 @@ namespace PelroDor.Pdf.Wpf.Controls
         private void RaisePagesRendered()
         {
             _pagesRenderedPending = false;
-            var context = new PagesRenderedContext(VisiblePageIndexList);
+            var context = new PagesRenderedContext();
             foreach (var plugin in Plugins.ToArray())
             {
                 plugin.OnPagesRendered(context);
@@ -396,14 +390,7 @@ namespace PelroDor.Pdf.Wpf.Controls
             {
                 _redoRecord.Pop().Dispose();
             }
-            RaiseRecordChanged(couldUndo, couldRedo);
-
-            var args = new TransactionDoneEventArgs(transaction);
-            foreach (var plugin in Plugins.ToArray())
-            {
-                plugin.OnTransactionDone(args);
-            }
-            TransactionDone?.Invoke(this, args);
+            RaiseTransactionEvents(couldUndo, couldRedo, new TransactionDoneEventArgs(transaction), (plugin, args) => plugin.OnTransactionDone(args), null);
         }
 
         public void Undo()
@@ -417,14 +404,7 @@ namespace PelroDor.Pdf.Wpf.Controls
             var transaction = _undoRecord.Pop();
             transaction.Undo(new TransactionUndoContext(_document, this));
             _redoRecord.Push(transaction);
-            RaiseRecordChanged(couldUndo, couldRedo);
-
-            var args = new TransactionUndoneEventArgs(transaction);
-            foreach (var plugin in Plugins.ToArray())
-            {
-                plugin.OnTransactionUndone(args);
-            }
-            Undone?.Invoke(this, args);
+            RaiseTransactionEvents(couldUndo, couldRedo, new TransactionUndoneEventArgs(transaction), (plugin, args) => plugin.OnTransactionUndone(args), Undone);
         }
 
         public void Redo()
@@ -438,14 +418,7 @@ namespace PelroDor.Pdf.Wpf.Controls
             var transaction = _redoRecord.Pop();
             transaction.Do(new TransactionDoContext(_document, this));
             _undoRecord.Push(transaction);
-            RaiseRecordChanged(couldUndo, couldRedo);
-
-            var args = new TransactionDoneEventArgs(transaction);
-            foreach (var plugin in Plugins.ToArray())
-            {
-                plugin.OnTransactionDone(args);
-            }
-            Redone?.Invoke(this, args);
+            RaiseTransactionEvents(couldUndo, couldRedo, new TransactionDoneEventArgs(transaction), (plugin, args) => plugin.OnTransactionDone(args), Redone);
         }
 
         private void ClearRecord()
@@ -458,6 +431,19 @@ namespace PelroDor.Pdf.Wpf.Controls
             _undoRecord.Clear();
             _redoRecord.Clear();
             RaiseRecordChanged(couldUndo, couldRedo);
+        }
+
+        /// <summary>
+        /// After a transaction ran or was undone: the record's change, then the plugins, then the event (if one).
+        /// </summary>
+        private void RaiseTransactionEvents<TArgs>(bool couldUndo, bool couldRedo, TArgs args, Action<PdfEditorPlugin, TArgs> notifyPlugin, EventHandler<TArgs> handler)
+        {
+            RaiseRecordChanged(couldUndo, couldRedo);
+            foreach (var plugin in Plugins.ToArray())
+            {
+                notifyPlugin(plugin, args);
+            }
+            handler?.Invoke(this, args);
         }
 
         private void RaiseRecordChanged(bool couldUndo, bool couldRedo)
@@ -473,16 +459,11 @@ namespace PelroDor.Pdf.Wpf.Controls
         }
 
         /// <summary>
-        /// A transaction changed a page: tools and plugins hear of it and the pages are redrawn.
+        /// A transaction changed a page: the tool hears of it and the pages are redrawn.
         /// </summary>
         public void RaisePageContentChanged(PageContentChangedEventArgs args)
         {
-            foreach (var plugin in Plugins.ToArray())
-            {
-                plugin.OnPageContentChanged(args);
-            }
             EditTool?.OnPageContentChanged(args);
-            PageContentChanged?.Invoke(this, args);
             InvalidateVisual();
         }
 
@@ -500,7 +481,6 @@ namespace PelroDor.Pdf.Wpf.Controls
             {
                 plugin.OnEditToolChanged(args);
             }
-            EditToolChanged?.Invoke(this, args);
             InvalidateVisual();
         }
 

@@ -8,9 +8,6 @@ namespace PelroDor.Pdf.Wpf.Events
     public enum PageContentChangeType
     {
         Annots,
-        PageObjects,
-        Text,
-        Page,
     }
 
     public class PageContentChangedEventArgs : EventArgs
@@ -18,12 +15,9 @@ namespace PelroDor.Pdf.Wpf.Events
         public PageContentChangedEventArgs(int pageIndex, PageContentChangeType changeType)
         {
             PageIndex = pageIndex;
-            ChangeType = changeType;
         }
 
         public int PageIndex { get; }
-
-        public PageContentChangeType ChangeType { get; }
     }
 
     public class TransactionDoneEventArgs : EventArgs

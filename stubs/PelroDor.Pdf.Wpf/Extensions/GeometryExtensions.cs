@@ -13,11 +13,6 @@ namespace PelroDor.Pdf.Wpf.Extensions
             return new FS_VECTORF(point.X - other.X, point.Y - other.Y);
         }
 
-        public static FS_POINTF Offset(this FS_POINTF point, FS_VECTORF vector)
-        {
-            return new FS_POINTF(point.X + vector.X, point.Y + vector.Y);
-        }
-
         public static FS_RECTF Offset(this FS_RECTF rect, FS_VECTORF vector)
         {
             return new FS_RECTF(rect.left + vector.X, rect.top + vector.Y, rect.right + vector.X, rect.bottom + vector.Y);

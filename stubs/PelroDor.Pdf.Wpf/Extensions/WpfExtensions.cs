@@ -12,11 +12,6 @@ namespace PelroDor.Pdf.Wpf.Extensions
         {
             return new FS_COLOR(color.A, color.R, color.G, color.B);
         }
-
-        public static Color ConvertToColor(this FS_COLOR color)
-        {
-            return Color.FromArgb((byte)color.A, (byte)color.R, (byte)color.G, (byte)color.B);
-        }
     }
 
     public static class PdfPageRenderExtensions

@@ -2,7 +2,6 @@
 using PelroDor.Pdf.Wpf.Controls;
 using PelroDor.Pdf.Wpf.EditTools;
 using PelroDor.Pdf.Wpf.Events;
-using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
@@ -51,10 +50,6 @@ namespace PelroDor.Pdf.Wpf.Plugins
         {
         }
 
-        public virtual void OnPageContentChanged(PageContentChangedEventArgs args)
-        {
-        }
-
         public virtual void OnEditToolChanged(EditToolChangedEventArgs args)
         {
         }
@@ -91,19 +86,13 @@ namespace PelroDor.Pdf.Wpf.Plugins
 
     public class RenderPageContext
     {
-        public RenderPageContext(int pageIndex, Rect pageRect, DrawingContext drawingContext)
+        public RenderPageContext(int pageIndex, DrawingContext drawingContext)
         {
             PageIndex = pageIndex;
-            PageRect = pageRect;
             DrawingContext = drawingContext;
         }
 
         public int PageIndex { get; }
-
-        /// <summary>
-        /// The page's rectangle in client coordinates.
-        /// </summary>
-        public Rect PageRect { get; }
 
         public DrawingContext DrawingContext { get; }
     }

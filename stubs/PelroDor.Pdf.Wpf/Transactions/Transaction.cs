@@ -33,15 +33,7 @@ namespace PelroDor.Pdf.Wpf.Transactions
 
         public void Dispose()
         {
-            if (!IsDisposed)
-            {
-                Dispose(true);
-                IsDisposed = true;
-            }
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
+            IsDisposed = true;
         }
     }
 
