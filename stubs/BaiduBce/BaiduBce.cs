@@ -13,7 +13,7 @@ namespace BaiduBce
 {
     public class BceClientConfiguration
     {
-        public IBceCredentials Credentials { get; set; }
+        public DefaultBceSessionCredentials Credentials { get; set; }
 
         /// <summary>
         /// Service address, e.g. "https://gz.bcebos.com"; objects go to Endpoint/bucket/key.
@@ -24,16 +24,10 @@ namespace BaiduBce
 
 namespace BaiduBce.Auth
 {
-    public interface IBceCredentials
-    {
-        string AccessKeyId { get; }
-        string SecretKey { get; }
-    }
-
     /// <summary>
     /// Temporary credentials: the key pair plus the session token sent as x-bce-security-token.
     /// </summary>
-    public class DefaultBceSessionCredentials : IBceCredentials
+    public class DefaultBceSessionCredentials
     {
         public DefaultBceSessionCredentials(string accessKeyId, string secretKey, string sessionToken)
         {
@@ -52,7 +46,6 @@ namespace BaiduBce.Services.Bos.Model
 {
     public class PutObjectResponse
     {
-        public string ETAG { get; set; }
     }
 }
 
@@ -81,15 +74,14 @@ namespace BaiduBce.Services.Bos
             request.ContentLength = file.Length;
             request.AllowWriteStreamBuffering = false;
             request.Headers["x-bce-date"] = date;
-            if (_config.Credentials is DefaultBceSessionCredentials session)
-                request.Headers["x-bce-security-token"] = session.SessionToken;
+            request.Headers["x-bce-security-token"] = _config.Credentials.SessionToken;
             request.Headers["Authorization"] = Authorization(uri, date, file.Length);
 
             using (Stream body = request.GetRequestStream())
             using (FileStream source = file.OpenRead())
                 source.CopyTo(body);
-            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
-                return new PutObjectResponse { ETAG = response.Headers["ETag"]?.Trim('"') };
+            using (request.GetResponse())
+                return new PutObjectResponse();
         }
 
         private string Authorization(Uri uri, string date, long length)

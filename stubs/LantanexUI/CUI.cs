@@ -11,7 +11,6 @@ namespace LantanexUI
 {
     public enum CUIMessageBoxResult
     {
-        None,
         OK,
         Cancel,
     }

@@ -8,41 +8,39 @@ namespace LantanexUI
     public class UICommand : ICommand
     {
         private readonly Action _execute;
-        private readonly Func<bool> _canExecute;
 
-        public UICommand(Action execute, Func<bool> canExecute = null)
+        public UICommand(Action execute)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Never raised: the command can always execute.
+        /// </summary>
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute();
+        public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => _execute();
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
     }
 
     public class UICommand<T> : ICommand
     {
         private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
 
-        public UICommand(Action<T> execute, Func<T, bool> canExecute = null)
+        public UICommand(Action<T> execute)
         {
             _execute = execute ?? throw new ArgumentNullException(nameof(execute));
-            _canExecute = canExecute;
         }
 
-        public event EventHandler CanExecuteChanged;
+        /// <summary>
+        /// Never raised: the command can always execute.
+        /// </summary>
+        public event EventHandler CanExecuteChanged { add { } remove { } }
 
-        public bool CanExecute(object parameter) => _canExecute == null || _canExecute(ConvertParameter(parameter));
+        public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => _execute(ConvertParameter(parameter));
-
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
         /// <summary>
         /// A parameter of type T is passed as is; null gives default(T); a XAML string parameter is

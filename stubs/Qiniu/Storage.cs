@@ -37,15 +37,17 @@ namespace Qiniu.Storage
     /// </summary>
     public class Zone
     {
-        private Zone(string upHost)
+        private Zone()
         {
-            UpHost = upHost;
         }
 
-        public string UpHost { get; set; }
+        /// <summary>
+        /// Empty until the program sets it from its settings.
+        /// </summary>
+        public string UpHost { get; set; } = string.Empty;
 
-        public static Zone ZONE_CN_East { get; } = new Zone("upload.qiniu.com");
-        public static Zone ZONE_AS_Singapore { get; } = new Zone("upload-as0.qiniu.com");
+        public static Zone ZONE_CN_East { get; } = new Zone();
+        public static Zone ZONE_AS_Singapore { get; } = new Zone();
     }
 
     public enum ChunkUnit

@@ -3,7 +3,5 @@ using System.Windows;
 using System.Windows.Markup;
 
 [assembly: XmlnsDefinition("https://handyorg.github.io/handycontrol", "HandyControl.Controls")]
-[assembly: XmlnsDefinition("https://handyorg.github.io/handycontrol", "HandyControl.Data")]
-[assembly: XmlnsDefinition("https://handyorg.github.io/handycontrol", "HandyControl.Tools.Extension")]
 [assembly: XmlnsPrefix("https://handyorg.github.io/handycontrol", "hc")]
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]

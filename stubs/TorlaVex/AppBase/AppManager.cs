@@ -42,9 +42,9 @@ namespace TorlaVex.AppBase
     public class User
     {
         /// <summary>
-        /// False: nothing here sells membership. Only a test sets it.
+        /// False: nothing here sells membership.
         /// </summary>
-        public bool IsVip { get; set; }
+        public bool IsVip => false;
     }
 
     public class DataManager
