@@ -16,7 +16,7 @@ namespace BaiduBce
         public DefaultBceSessionCredentials Credentials { get; set; }
 
         /// <summary>
-        /// Service address, e.g. "https://gz.bcebos.com"; objects go to Endpoint/bucket/key.
+        /// Service address (from the settings); objects go to Endpoint/bucket/key.
         /// </summary>
         public string Endpoint { get; set; }
     }
