@@ -332,8 +332,7 @@ namespace SoltaRel.Extensions.API
             convertInfo.SourceFileName = System.IO.Path.GetFileNameWithoutExtension(sourcePath);
             convertInfo.SourceExtension = System.IO.Path.GetExtension(sourcePath);
             string SavePath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AccountConfig.PackageName + "\\OfdConvert\\");
-            // This creates the OfdConvert folder before the converter writes into it. The CAJ path
-            // relies on the helper program to do this instead.
+            // This creates the OfdConvert folder before the converter writes into it.
             if (!Directory.Exists(SavePath))
             {
                 Directory.CreateDirectory(SavePath);
