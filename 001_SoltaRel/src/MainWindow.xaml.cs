@@ -17,8 +17,18 @@ namespace SoltaRel
             InitializeComponent();
             DataContext = GlobalVm.Default;
 
-            homeFrame.Content = new StartPage { DataContext = new StartPageVm() };
-            converterView.DataContext = new ConverterMainViewModel();
+            var startPageVm = new StartPageVm();
+            var converterVm = new ConverterMainViewModel();
+            homeFrame.Content = new StartPage { DataContext = startPageVm };
+            converterView.DataContext = converterVm;
+            // A conversion picked on the start page is selected in the converter it switches to.
+            startPageVm.PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == nameof(StartPageVm.SelectedMenuItem))
+                {
+                    converterVm.SelectConvertType(startPageVm.SelectedMenuItem.ConvertType);
+                }
+            };
 
             // The frame shows the page of the selected tab.
             GlobalVm.Default.TabbarControlDataContext.TabItems.SelectedItemChanged += (sender, e) => pageFrame.Content = e.NewItem?.Page;

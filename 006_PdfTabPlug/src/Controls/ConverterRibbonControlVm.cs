@@ -32,8 +32,11 @@ namespace PdfTabPlug.Controls
                 // can be reopened.
                 if(!IsOpen)
                 {
-                    // ConverterMainWindow is a UserControl, so a window hosts it.
-                    Window window = new Window { Content = new ConverterMainWindow(), DataContext = new ConverterMainViewModel() };
+                    // ConverterMainWindow is a UserControl, so a window hosts it; it opens on the
+                    // conversion of the button.
+                    var converterVm = new ConverterMainViewModel();
+                    converterVm.SelectConvertType(type);
+                    Window window = new Window { Content = new ConverterMainWindow(), DataContext = converterVm };
                     window.Closed += (sender, e) => { IsOpen = false; };
                     window.Show();
                     // Set after Show, so a failure in Show leaves the flag false.

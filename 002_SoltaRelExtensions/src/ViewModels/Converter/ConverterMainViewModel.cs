@@ -63,6 +63,21 @@ namespace SoltaRel.Extensions.ViewModels.Converter
             }
         }
 
+        /// <summary>
+        /// Selects the menu entry of that conversion, as the start page and the PDF tab's convert
+        /// ribbon hand it on. Nothing changes while the menus are disabled or when they lack it.
+        /// </summary>
+        public void SelectConvertType(ConvertType convertType)
+        {
+            var menu = Menus.FirstOrDefault(m => m.MenuItems.Any(i => i.ConvertType == convertType));
+            if (menu == null || !MenusEable)
+            {
+                return;
+            }
+            SelectedMenu = menu;
+            SelectedMenuItem = menu.MenuItems.First(i => i.ConvertType == convertType);
+        }
+
         void OnLoaded()
         {
             // At most 5 conversions run at once. A minimum of 0 lets the pool drain completely
